@@ -1,0 +1,8 @@
+namespace ESAnywhere.Controls
+{
+	public enum FabSize
+	{
+		Normal,
+		Mini
+	}
+}

@@ -1,0 +1,8 @@
+namespace ESAnywhere.Controls
+{
+    public interface INetworkConnection
+    {
+        bool IsConnected { get; }
+        void CheckNetworkConnection();
+    }
+}
