@@ -8,7 +8,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 using System.Net.Http.Headers;
 
 #endregion

@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using ESAnywhere.Models;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 
 using ModernHttpClient;
 using System.Net.Http.Headers;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 
 namespace ESAnywhere.Consumer
 {

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ModernHttpClient;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 
 
 #endregion

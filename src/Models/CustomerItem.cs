@@ -1,4 +1,4 @@
-using ESAnywhere.Consumer.CustomerListRetrieve;
+using static ESAnywhere.Consumer.CustomerListRetrieve;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,8 +1,8 @@
 using ESAnywhere.Consumer;
-using ESAnywhere.Consumer.CustomerListRetrieve;
-using ESAnywhere.Consumer.TimeSheetPanelRetrieve;
-using ESAnywhere.Consumer.TimeSheetRetrieve;
-using ESAnywhere.Consumer.WeeksDataRetrieve;
+using static ESAnywhere.Consumer.CustomerListRetrieve;
+using static ESAnywhere.Consumer.TimeSheetPanelRetrieve;
+using static ESAnywhere.Consumer.TimeSheetRetrieve;
+using static ESAnywhere.Consumer.WeeksDataRetrieve;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ActivityItem = ESAnywhere.Consumer.TimeSheetRetrieve.Activity;
 
 namespace ESAnywhere.Models
 {

@@ -1,4 +1,4 @@
-using ESAnywhere.Consumer.WeeksDataRetrieve;
+using static ESAnywhere.Consumer.WeeksDataRetrieve;
 using ESAnywhere.Core.Device;
 using ESAnywhere.Core.IOC;
 using System;

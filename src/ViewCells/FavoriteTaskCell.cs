@@ -1,4 +1,4 @@
-using ESAnywhere.Consumer.CustomerListRetrieve;
+using static ESAnywhere.Consumer.CustomerListRetrieve;
 using ESAnywhere.Controls;
 using ESAnywhere.Core.Device;
 using ESAnywhere.Core.IOC;
@@ -7,8 +7,9 @@ using ESAnywhere.Pages;
 using ESAnywhere.ViewModels;
 using ESAnywhere.Views;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 
 namespace ESAnywhere.ViewCells
 {
@@ -91,89 +92,12 @@ namespace ESAnywhere.ViewCells
             };
             View = stackTaskNameOuter;
 
-            ILoadingService loadingService = DependencyService.Get<ILoadingService>();
 
 
             var tapGestureRecognizerEdit = new TapGestureRecognizer();
             tapGestureRecognizerEdit.Tapped += async (s, ea) =>
              {
-                 INetworkConnection networkConnection = DependencyService.Get<INetworkConnection>();
-                 // The connection state is refreshed before IsConnected is read, so each tap uses
-                 // the current network state instead of a stale value.
-                 networkConnection.CheckNetworkConnection();
-                 try
-                 {
-                     if (networkConnection.IsConnected)
-                     {
-                         if (!bFreeze)
-                         {
-                             loadingService.Show("Loading Please Wait");
-                             var timsheetDate = ESGlobalSettings.SelectedDate;
-                             var ResourceId = ESGlobalSettings.authentication.ResourceID;
-                             // The customer ID is stored globally as a string, then parsed back to
-                             // an int for the planning call.
-                             ESGlobalSettings.CustomerID = task.CustomerID.ToString();
-                             int customerid = Int32.Parse(ESGlobalSettings.CustomerID);
-                             var planningData = await App.Locator.Planning2.GetPlanningDataList(ResourceId, timsheetDate, task.TaskID.ToString(), customerid);
-                             // The planning data is stored on the shared view model before
-                             // LogPlanView is built, so it is already there when the page is
-                             // created.
-                             App.Locator.Planning2.PlanningData = planningData;
-                             var logPlanView = new LogPlanView(Resolver.Resolve<IDevice>(),
-                             new Consumer.TimeSheetRetrieve.Tasks { TaskDesc = task.TaskDesc, TaskID = Convert.ToInt32(task.TaskID) });
-                             NavigationPage.SetBackButtonTitle(logPlanView, "");
-                             NavigationPage.SetHasBackButton(logPlanView, true);
-                             await App.Locator.TimeSheet.Navigation.PushAsync(logPlanView);
-                             // Hide runs only after a successful push; if loading or navigation
-                             // throws, the catch reports the error and the loading indicator stays
-                             // shown.
-                             loadingService.Hide();
-                         }
-                         else
-                         {
-                             // Android shows the dialog directly, while iOS sends a "ShowAlert"
-                             // message through MessagingCenter for a subscriber to display. Other
-                             // platforms get no warning.
-                             if (Device.OS == TargetPlatform.Android)
-                             {
-                                 var objalert = new GeneralAlert();
-                                 objalert.AlertMsg("ES Anywhere", "Timesheet for the selected customer is freezed for the month.", "OK");
-                             }
-                             else
-                               if (Device.OS == TargetPlatform.iOS)
-                             {
-                                 var objalert = new GeneralAlert();
-                                 objalert.Message = "Timesheet for the selected customer is freezed for the month.";
-                                 objalert.Accept = "OK";
-                                 MessagingCenter.Send<Xamarin.Forms.Application, GeneralAlert>(Xamarin.Forms.Application.Current, "ShowAlert", objalert);
-                             }
-                         }
-                     }
-                     else
-                     {
-                         // Same per-platform alert path as the frozen case, used here for the
-                         // offline message.
-                         if (Device.OS == TargetPlatform.Android)
-                         {
-                             var objalert = new GeneralAlert();
-                             objalert.AlertMsg("ES Anywhere", "Sorry, no Internet connectivity detected. Please reconnect and try again", "OK");
-                         }
-                         else
-                          if (Device.OS == TargetPlatform.iOS)
-                         {
-                             var objalert = new GeneralAlert();
-                             objalert.Message = "Sorry, no Internet connectivity detected. Please reconnect and try again";
-                             objalert.Accept = "OK";
-                             MessagingCenter.Send<Xamarin.Forms.Application, GeneralAlert>(Xamarin.Forms.Application.Current, "ShowAlert", objalert);
-                         }
-                     }
-                 }
-                 catch (Exception ex)
-                 {
-                     // Any failure in the tap handler is reported to Insights and otherwise
-                     // swallowed, so the user sees no error.
-                     Insights.Report(ex);
-                 }
+                 await OpenTask(bFreeze, task.CustomerID.ToString(), task.TaskID.ToString(), task.TaskDesc);
              };
             // The tap is attached to the inner stack, which holds both the customer row and the
             // task row.
@@ -182,6 +106,92 @@ namespace ESAnywhere.ViewCells
 
 
         }
+        /// <summary>
+        /// Opens LogPlanView on the task's week, or tells why it can't: the customer is frozen for
+        /// the month, or there is no network. Task rows of the customer path open it the same way.
+        /// </summary>
+        public static async Task OpenTask(bool frozen, string customerID, string taskID, string taskDesc)
+        {
+            ILoadingService loadingService = DependencyService.Get<ILoadingService>();
+            INetworkConnection networkConnection = DependencyService.Get<INetworkConnection>();
+            // The connection state is refreshed before IsConnected is read, so each tap uses
+            // the current network state instead of a stale value.
+            networkConnection.CheckNetworkConnection();
+            try
+            {
+                if (networkConnection.IsConnected)
+                {
+                    if (!frozen)
+                    {
+                        loadingService.Show("Loading Please Wait");
+                        var timsheetDate = ESGlobalSettings.SelectedDate;
+                        var ResourceId = ESGlobalSettings.authentication.ResourceID;
+                        // The customer ID is stored globally as a string, then parsed back to
+                        // an int for the planning call.
+                        ESGlobalSettings.CustomerID = customerID;
+                        int customerid = Int32.Parse(ESGlobalSettings.CustomerID);
+                        var planningData = await App.Locator.Planning2.GetPlanningDataList(ResourceId, timsheetDate, taskID, customerid);
+                        // The planning data is stored on the shared view model before
+                        // LogPlanView is built, so it is already there when the page is
+                        // created.
+                        App.Locator.Planning2.PlanningData = planningData;
+                        var logPlanView = new LogPlanView(Resolver.Resolve<IDevice>(),
+                        new Consumer.TimeSheetRetrieve.Tasks { TaskDesc = taskDesc, TaskID = Convert.ToInt32(taskID) });
+                        NavigationPage.SetBackButtonTitle(logPlanView, "");
+                        NavigationPage.SetHasBackButton(logPlanView, true);
+                        await App.Locator.TimeSheet.Navigation.PushAsync(logPlanView);
+                        // Hide runs only after a successful push; if loading or navigation
+                        // throws, the catch reports the error and the loading indicator stays
+                        // shown.
+                        loadingService.Hide();
+                    }
+                    else
+                    {
+                        // Android shows the dialog directly, while iOS sends a "ShowAlert"
+                        // message through MessagingCenter for a subscriber to display. Other
+                        // platforms get no warning.
+                        if (Device.OS == TargetPlatform.Android)
+                        {
+                            var objalert = new GeneralAlert();
+                            objalert.AlertMsg("ES Anywhere", "Timesheet for the selected customer is freezed for the month.", "OK");
+                        }
+                        else
+                          if (Device.OS == TargetPlatform.iOS)
+                        {
+                            var objalert = new GeneralAlert();
+                            objalert.Message = "Timesheet for the selected customer is freezed for the month.";
+                            objalert.Accept = "OK";
+                            MessagingCenter.Send<Xamarin.Forms.Application, GeneralAlert>(Xamarin.Forms.Application.Current, "ShowAlert", objalert);
+                        }
+                    }
+                }
+                else
+                {
+                    // Same per-platform alert path as the frozen case, used here for the
+                    // offline message.
+                    if (Device.OS == TargetPlatform.Android)
+                    {
+                        var objalert = new GeneralAlert();
+                        objalert.AlertMsg("ES Anywhere", "Sorry, no Internet connectivity detected. Please reconnect and try again", "OK");
+                    }
+                    else
+                     if (Device.OS == TargetPlatform.iOS)
+                    {
+                        var objalert = new GeneralAlert();
+                        objalert.Message = "Sorry, no Internet connectivity detected. Please reconnect and try again";
+                        objalert.Accept = "OK";
+                        MessagingCenter.Send<Xamarin.Forms.Application, GeneralAlert>(Xamarin.Forms.Application.Current, "ShowAlert", objalert);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure in the tap handler is reported to Insights and otherwise
+                // swallowed, so the user sees no error.
+                Insights.Report(ex);
+            }
+        }
+
         /// <summary>
         /// Called here with maxLength equal to the input's own length, so input.Length &lt;
         /// maxLength is never true and any text over 18 characters is cut to 18, trimmed and given

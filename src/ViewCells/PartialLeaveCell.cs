@@ -3,14 +3,12 @@ using System;
 using Xamarin.Forms;
 using ESAnywhere.Models;
 using ESAnywhere.Views;
-using ESAnywhere.Services;
 
 using System.Globalization;
 using ESAnywhere.Controls;
 using ESAnywhere.Core.IOC;
 using ESAnywhere.Core.Device;
 
-using ESAnywhere.Core.Views;
 
 
 namespace ESAnywhere.ViewCells

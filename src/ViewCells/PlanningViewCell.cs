@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Practices.ServiceLocation;
-using ESAnywhere.Core.FactoryService;
 using ESAnywhere.Models;
 using Xamarin.Forms;
 using ESAnywhere.Core.Device;

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using ESAnywhere.Consumer.WeeksDataRetrieve;
+using static ESAnywhere.Consumer.WeeksDataRetrieve;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace ESAnywhere.ViewCells

@@ -1,4 +1,4 @@
-using ESAnywhere.Consumer.TimeSheetRetrieve;
+using static ESAnywhere.Consumer.TimeSheetRetrieve;
 using ESAnywhere.Core.Device;
 using ESAnywhere.Core.IOC;
 using ESAnywhere.Controls;

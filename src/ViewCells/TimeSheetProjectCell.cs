@@ -1,4 +1,4 @@
-using ESAnywhere.Consumer.TimeSheetRetrieve;
+using static ESAnywhere.Consumer.TimeSheetRetrieve;
 using ESAnywhere.Pages;
 using System.Collections.Generic;
 using Xamarin.Forms;

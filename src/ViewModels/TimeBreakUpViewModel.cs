@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using System.Collections.Generic;
 using ESAnywhere.Models;
 using System.Threading.Tasks;
-using ESAnywhere.Consumer.WeeksDataRetrieve;
+using static ESAnywhere.Consumer.WeeksDataRetrieve;
 using System.Globalization;
 using Xamarin;
 

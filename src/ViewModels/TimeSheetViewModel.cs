@@ -5,10 +5,9 @@ using Xamarin.Forms;
 using System.Collections.Generic;
 using ESAnywhere.Models;
 using System.Threading.Tasks;
-using ESAnywhere.Consumer.CustomerListRetrieve;
-using ESAnywhere.Consumer.TimeSheetRetrieve;
-using ESAnywhere.Consumer.TimeSheetPanelRetrieve;
-using ESAnywhere.Consumer.TimeEntryRetrival;
+using static ESAnywhere.Consumer.CustomerListRetrieve;
+using static ESAnywhere.Consumer.TimeSheetRetrieve;
+using static ESAnywhere.Consumer.TimeSheetPanelRetrieve;
 using Xamarin;
 
 namespace ESAnywhere.ViewModels

@@ -466,7 +466,7 @@ namespace ESAnywhere.Views
 
                         // The remote check runs even with no local connection and can wait up to 5
                         // seconds before the conn result is used.
-                        bool remote = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, msRemoteTimeout: 5 * 1000);
+                        bool remote = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, msTimeout: 5 * 1000);
 
                         if (!conn)
                         {
@@ -760,7 +760,7 @@ namespace ESAnywhere.Views
                 {
                     var conn = App.Locator.Login.CheckConnection();
 
-                    bool remote = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, msRemoteTimeout: 5 * 1000);
+                    bool remote = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, msTimeout: 5 * 1000);
 
                     if (!conn)
                     {

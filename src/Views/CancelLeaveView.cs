@@ -9,7 +9,6 @@
  */
 using ESAnywhere.Controls;
 using ESAnywhere.Core.Device;
-using ESAnywhere.Core.Error;
 using ESAnywhere.Core.IOC;
 using ESAnywhere.ESProperties;
 using ESAnywhere.Models;
@@ -17,7 +16,7 @@ using Plugin.Connectivity;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Insights;
+using Xamarin;
 namespace ESAnywhere.Views
 {
 	public class CancelLeaveView : MasterPage

@@ -17,11 +17,11 @@ using ESAnywhere.Controls;
 using ESAnywhere.Core.Device;
 using ESAnywhere.Core.IOC;
 using ESAnywhere.Pages;
-using Xamarin.Insights;
+using Xamarin;
 using Plugin.Connectivity;
 using ESAnywhere.ESProperties;
-using ESAnywhere.Consumer.TimeSheetRetrieve;
-using ESAnywhere.Consumer.TimeSheetPanelRetrieve;
+using static ESAnywhere.Consumer.TimeSheetRetrieve;
+using static ESAnywhere.Consumer.TimeSheetPanelRetrieve;
 
 
 namespace ESAnywhere.Views
@@ -103,7 +103,7 @@ namespace ESAnywhere.Views
 						var monthName = App.Locator.TimeSheet.MonthName(ESGlobalSettings.SelectedDate.ToString());
 
 						customerList[LVElement.iIndex].radioDisabled = "SelectionButton.png";
-						var timeSheetPageView = new TimeSheetPageView(IOC.Resolver.Resolve<IDevice>(),dateList, monthName);
+						var timeSheetPageView = new TimeSheetPageView(Resolver.Resolve<IDevice>(),dateList, monthName);
 						await Navigation.PushAsync(timeSheetPageView);
 						// The loading overlay stays up until the push finishes.
 						loadingService.Hide();
@@ -151,7 +151,7 @@ namespace ESAnywhere.Views
 			IList<GetCurrentWeekData.DateObject> dateList = GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.ToString());
 			var monthName = App.Locator.TimeSheet.MonthName(ESGlobalSettings.SelectedDate.ToString());
 
-			TimeSheetPageView timeSheetPageView = new TimeSheetPageView(IOC.Resolver.Resolve<IDevice>(),dateList, monthName);
+			TimeSheetPageView timeSheetPageView = new TimeSheetPageView(Resolver.Resolve<IDevice>(),dateList, monthName);
 			Navigation.InsertPageBefore (timeSheetPageView, this);
 			Navigation.PopAsync ();
 

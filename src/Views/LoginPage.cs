@@ -9,6 +9,7 @@ using ESAnywhere.ESProperties;
 using ESAnywhere.Views;
 using ESAnywhere.Pages;
 using ESAnywhere.Controls;
+using CheckBox = ESAnywhere.Controls.CheckBox;
 using ESAnywhere.Core.Device;
 using ESAnywhere.Core.IOC;
 using ESAnywhere.ViewModels;

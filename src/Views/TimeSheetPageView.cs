@@ -2,7 +2,7 @@ using Xamarin.Forms;
 using Plugin.Connectivity;
 using ESAnywhere.ESProperties;
 using System.Collections.Generic;
-using ESAnywhere.Consumer.CustomerListRetrieve;
+using static ESAnywhere.Consumer.CustomerListRetrieve;
 using Xamarin.Forms.Xaml;
 using ESAnywhere.ViewCells;
 using ESAnywhere.Models;

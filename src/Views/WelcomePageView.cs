@@ -13,7 +13,7 @@ using Plugin.Connectivity;
 using System.Linq.Expressions;
 using ESAnywhere.Core.IOC;
 using System.Globalization;
-using ESAnywhere.Consumer.TimeSheetPanelRetrieve;
+using static ESAnywhere.Consumer.TimeSheetPanelRetrieve;
 
 namespace ESAnywhere.Views
 {
