@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using ESAnywhere.Host;
+using Microsoft.AspNetCore.Builder;
+using Xamarin.Forms;
+
+namespace ESAnywhere.Tests
+{
+    /// <summary>
+    /// A test of a job: a fresh server stand-in and data folder, and the app run through the
+    /// host's start and its pages' own controls.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        readonly WebApplication server;
+        readonly string data = Directory.CreateTempSubdirectory("esanywhere").FullName;
+
+        protected AppTest(bool serverRunning = true)
+        {
+            Environment.SetEnvironmentVariable("ESANYWHERE_DATA", data);
+            lock (HeadlessHost.Alerts)
+                HeadlessHost.Alerts.Clear();
+            HeadlessHost.Answers.Clear();
+            if (serverRunning)
+                server = Server.ServerHost.Start();
+        }
+
+        public void Dispose()
+        {
+            server?.StopAsync().Wait();
+            Directory.Delete(data, true);
+        }
+
+        protected static Page Page => HeadlessHost.Page;
+
+        protected static string Shown => HeadlessHost.Describe(Page);
+
+        protected static string[] Alerts
+        {
+            get { lock (HeadlessHost.Alerts) return HeadlessHost.Alerts.ToArray(); }
+        }
+
+        protected static T Find<T>(Func<T, bool> match = null) where T : Element
+        {
+            return HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<T>().First(e => match == null || match(e)));
+        }
+
+        protected static Label Label(string text) => Find<Label>(l => l.Text == text);
+
+        protected static Image Image(string source) => Find<Image>(i => (i.Source as FileImageSource)?.File == source);
+
+        protected static void Click(string text) => HeadlessHost.Run(() => Find<Button>(b => b.Text == text).SendClicked());
+
+        protected static void Tap(View view)
+        {
+            HeadlessHost.Run(() =>
+            {
+                foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    tap.SendTapped(view);
+            });
+        }
+
+        protected static void Toolbar(string icon)
+        {
+            HeadlessHost.Run(() => ((IMenuItemController)Page.ToolbarItems.First(t => t.IconImageSource is FileImageSource f && f.File == icon)).Activate());
+        }
+
+        protected static void Type(View entry, string text) => HeadlessHost.Run(() => ((InputView)entry).Text = text);
+
+        protected static void Back() => HeadlessHost.Run(() => Page.SendBackButtonPressed());
+
+        /// <summary>
+        /// Starts the app and logs in on its login page.
+        /// </summary>
+        protected static void LogIn(string user, string password, string company = "Alpha Systems", bool remember = true)
+        {
+            HeadlessHost.Start();
+            HeadlessHost.Run(() =>
+            {
+                var picker = Find<Picker>();
+                picker.SelectedIndex = picker.Items.IndexOf(company);
+                var entries = Page.Descendants().OfType<Entry>().ToList();
+                entries[0].Text = user;
+                entries[1].Text = password;
+            });
+            if (!remember)
+                Tap(Find<Controls.CheckBox>());
+            Click("LOGIN");
+        }
+    }
+}
