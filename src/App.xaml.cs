@@ -61,13 +61,13 @@ namespace ESAnywhere
                         if (login[2] == "true")
                         {
                             // Convert.ToInt32 throws on non-numeric text in login[3] but returns 0
-                            // for null.
+                            // for null. The company is set first, since the saved login reads it.
+                            Locator.Login.CurrentComapnyID = Convert.ToInt32(login[3]);
                             string JsonResult = Locator.Login.GetLoginInformation(login[0], login[1], Convert.ToInt32(login[3]));
                             // An empty or null result counts as a failed saved login and falls
                             // back to an empty login page.
                             if (!string.IsNullOrEmpty(JsonResult))
                             {
-                                Locator.Login.CurrentComapnyID = Convert.ToInt32(login[3]);
                                 Displaypage = new NavigationPage(new WelcomePageView(Resolver.Resolve<IDevice>(), JsonResult))
                                 {
                                     BarBackgroundColor = constants.navigationColor,
