@@ -78,10 +78,11 @@ namespace ESAnywhere.Views
                             else
                             {
                                  
-                                // DisplayAlert returns true for the accept button, which here is
-                                // "No", so a false result means the user chose "Yes" and the
-                                // logout goes ahead.
-                                Islogout = await this.DisplayAlert("", "Are you sure you want to logout?", "No", "Yes");
+                                // The confirmation returns true for the accept button, which here
+                                // is "No", so a false result means the user chose "Yes" and the
+                                // logout goes ahead. This page is never shown (only its Content
+                                // is), so the question goes to the page on top.
+                                Islogout = await App.Locator.Leaves.dialogs.ConfirmAsync("Are you sure you want to logout?", "", "No", "Yes");
                                 if (!Islogout)
                                 {
                                     App.Locator.Login.ImageExist = false;
