@@ -56,16 +56,22 @@ namespace ESAnywhere.Host
                 var started = new App();
                 Application.Current = started;
                 started.DescendantAdded += (sender, e) => Enable(e.Element);
+                // The page shown appears, and the one it replaces disappears, as on a screen.
+                started.PropertyChanging += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                        started.MainPage?.SendDisappearing();
+                };
                 started.PropertyChanged += (sender, e) =>
                 {
                     if (e.PropertyName == nameof(Application.MainPage))
-                        Enable(started.MainPage);
+                        Show(started.MainPage);
                 };
-                Enable(started.MainPage);
+                Show(started.MainPage);
                 started.SendStart();
                 return started;
             });
-            Main.WaitIdle();
+            Settle();
             return app;
         }
 
@@ -76,20 +82,39 @@ namespace ESAnywhere.Host
         public static void Run(Action action)
         {
             Main.Invoke(() => { action(); return 0; });
-            Main.WaitIdle();
+            Settle();
         }
 
         public static T Run<T>(Func<T> func)
         {
             var result = Main.Invoke(func);
-            Main.WaitIdle();
+            Settle();
             return result;
+        }
+
+        static void Settle()
+        {
+            if (!Main.WaitIdle())
+                throw new TimeoutException("The app is still busy: an alert or a call has not ended.");
         }
 
         /// <summary>
         /// The page the user sees.
         /// </summary>
         public static Page Page => Main.Invoke(() => UserDialogService.TopPage);
+
+        /// <summary>
+        /// The phone's back button: the app gets it first, and when it does not handle it the app
+        /// ends, as Android ends the activity.
+        /// </summary>
+        public static void PressBack()
+        {
+            Run(() =>
+            {
+                if (!Application.Current.MainPage.SendBackButtonPressed())
+                    Close();
+            });
+        }
 
         public static void Close()
         {
@@ -120,12 +145,38 @@ namespace ESAnywhere.Host
             });
         }
 
+        static void Show(Page page)
+        {
+            Enable(page);
+            page.SendAppearing();
+        }
+
         static void Enable(Element element)
         {
-            if (element == null)
-                return;
-            foreach (var visual in new[] { element }.Concat(element.Descendants()).OfType<VisualElement>())
+            foreach (var visual in new[] { element }.Concat(element.Descendants()).OfType<VisualElement>().Where(v => !v.IsPlatformEnabled))
+            {
                 visual.IsPlatformEnabled = true;
+                if (visual is NavigationPage navigation)
+                    Follow(navigation);
+            }
+        }
+
+        /// <summary>
+        /// The page a push or pop brings on top appears, and the one it covers disappears.
+        /// </summary>
+        static void Follow(NavigationPage navigation)
+        {
+            bool shown() => Application.Current.MainPage == navigation;
+            navigation.PropertyChanging += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(NavigationPage.CurrentPage) && shown())
+                    navigation.CurrentPage?.SendDisappearing();
+            };
+            navigation.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(NavigationPage.CurrentPage) && shown())
+                    navigation.CurrentPage?.SendAppearing();
+            };
         }
 
         public static void Initialize()
