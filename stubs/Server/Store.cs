@@ -35,6 +35,7 @@ public class Store
 {
     public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     public string VersionNum;
+    public int LogicalVersion;
     public List<Company> Companies;
     public List<User> Users;
     public List<Customer> Customers;
@@ -46,6 +47,7 @@ public class Store
     class Seed
     {
         public string VersionNum;
+        public int LogicalVersion;
         public List<Company> Companies;
         public List<User> Users;
         public List<Customer> Customers;
@@ -63,6 +65,7 @@ public class Store
         var today = DateTime.Today;
         DateTime Day(int week, int dow) => Saturday(today).AddDays(7 * week - 6 + dow);
         VersionNum = s.VersionNum;
+        LogicalVersion = s.LogicalVersion;
         Companies = s.Companies;
         Users = s.Users;
         Customers = s.Customers;

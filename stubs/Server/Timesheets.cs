@@ -14,7 +14,7 @@ public static class Timesheets
             s.VersionNum,
             CompanyDetailsList = s.Companies.Select(c => new { c.CompanyName, c.CompanyID }),
             IosURL = (string)null,
-            LogicalVersion = 2
+            s.LogicalVersion
         }));
 
         get("/LogInAuthenticate.svc/GetAuthenticated", r =>
@@ -31,9 +31,11 @@ public static class Timesheets
         {
             string rid = Q(r, "ResourceID");
             var to = QDate(r, "InputDate");
+            // A resource is known only in its own company.
+            var inCompany = s.User(rid)?.Comp.ToString() == Q(r, "CompID");
             return Json(new
             {
-                EntryStatusList = s.Of(rid).Where(e => e.Date >= Store.FirstShown(to) && e.Date <= to)
+                EntryStatusList = s.Of(rid).Where(e => inCompany && e.Date >= Store.FirstShown(to) && e.Date <= to)
                     .Select(e => e.Date).Distinct().OrderBy(d => d)
                     .Select(d => new { MappingDate = Store.Ymd(d), MapValue = s.Locked(rid, d) ? 2 : 1 })
             });
