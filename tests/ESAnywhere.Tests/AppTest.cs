@@ -13,8 +13,8 @@ namespace ESAnywhere.Tests
     /// </summary>
     public abstract class AppTest : IDisposable
     {
-        readonly WebApplication server;
         readonly string data = Directory.CreateTempSubdirectory("esanywhere").FullName;
+        WebApplication server;
 
         protected AppTest(bool serverRunning = true)
         {
@@ -23,13 +23,34 @@ namespace ESAnywhere.Tests
                 HeadlessHost.Alerts.Clear();
             HeadlessHost.Answers.Clear();
             if (serverRunning)
-                server = Server.ServerHost.Start();
+                StartServer();
         }
 
         public void Dispose()
         {
-            server?.StopAsync().Wait();
+            StopServer();
             Directory.Delete(data, true);
+        }
+
+        /// <summary>
+        /// Starts the server stand-in afresh, on its seed data changed by changeSeed if given.
+        /// </summary>
+        protected void StartServer(Func<string, string> changeSeed = null)
+        {
+            StopServer();
+            string seed = null;
+            if (changeSeed != null)
+            {
+                seed = Path.Combine(data, "seed.json");
+                File.WriteAllText(seed, changeSeed(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"))));
+            }
+            server = Server.ServerHost.Start(seedFile: seed);
+        }
+
+        protected void StopServer()
+        {
+            server?.StopAsync().Wait();
+            server = null;
         }
 
         protected static Page Page => HeadlessHost.Page;
@@ -68,7 +89,7 @@ namespace ESAnywhere.Tests
 
         protected static void Type(View entry, string text) => HeadlessHost.Run(() => ((InputView)entry).Text = text);
 
-        protected static void Back() => HeadlessHost.Run(() => Page.SendBackButtonPressed());
+        protected static void Back() => HeadlessHost.PressBack();
 
         /// <summary>
         /// Starts the app and logs in on its login page.
