@@ -14,6 +14,7 @@ namespace ESAnywhere.Tests
 
             Assert.IsType<LoginPage>(Page);
             Assert.Equal(new[] { "Alpha Systems", "Beta Works" }, Find<Picker>().Items);
+            Assert.Contains("Version No : " + typeof(App).Assembly.GetName().Version, Shown);
         }
     }
 
