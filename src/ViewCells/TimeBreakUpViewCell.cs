@@ -23,10 +23,9 @@ namespace ESAnywhere.ViewCells
         }
 
         /// <summary>
-        /// IsExpanded sets only the first drawing; PanelShowing still starts false, so on an
-        /// expanded row the first tap takes the collapse-to-expand branch and re-adds innerLayout.
-        /// TotalChildCount is the number of day rows that must be open for the label to read
-        /// "Collapse All".
+        /// IsExpanded sets the first drawing and PanelShowing, so the first tap on an expanded row
+        /// closes it. TotalChildCount is the number of day rows that must be open for the label to
+        /// read "Collapse All".
         /// </summary>
         public TimeBreakUpViewCell(ESAnywhere.Consumer.WeeksDataRetrieve.Result Weekresult, bool IsExpanded, int TotalChildCount)
         {
@@ -99,6 +98,7 @@ namespace ESAnywhere.ViewCells
                 expandImage.Source = "Collapse.png";
                 outLayout.Children.Add(innerLayout);
                 innerLayout.IsVisible = true;
+                PanelShowing = true;
             }
             else
             {
@@ -125,8 +125,7 @@ namespace ESAnywhere.ViewCells
                         // order must match the add/remove order of the state flag.
                         outLayout.Children.Add(innerLayout);
 
-                        // The visibility flag flips rather than being set true; on a row built
-                        // expanded, it ends hidden after the first tap.
+                        // The visibility flag flips rather than being set true.
                         if (innerLayout.IsVisible == true)
                         {
                             innerLayout.IsVisible = false;
