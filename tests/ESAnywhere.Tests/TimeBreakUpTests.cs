@@ -82,8 +82,6 @@ namespace ESAnywhere.Tests
         /// <summary>
         /// The phone's back key, which the platform hands to the navigation page.
         /// </summary>
-        static void PressBack() => HeadlessHost.Run(() => Application.Current.MainPage.SendBackButtonPressed());
-
         [Fact]
         public void BreakupShowsTheWeeksEntriesAndOpensAllDaysOrOneDay()
         {
@@ -151,10 +149,10 @@ namespace ESAnywhere.Tests
             Assert.DoesNotContain("EDIT Portal coding", seen);
             Assert.Equal("7.50", seen[seen.IndexOf(Header(Day(-1, 1))) + 1]);
             Assert.Contains("7.5 hrs", seen);
-            PressBack();
+            Back();
             Assert.Equal("7.5", StripHours(Day(-1, 1)));
 
-            PressBack();
+            Back();
             ShowWeek(-2);
             Tap(Label("Expand All"));
             EditFirstEntry();
@@ -179,7 +177,7 @@ namespace ESAnywhere.Tests
             Assert.Equal(2, Alerts.Length);
             Assert.DoesNotContain(Header(Day(-1, 1)), Seen());
             Assert.Contains(Header(Day(-1, 2)), Seen());
-            PressBack();
+            Back();
             Assert.Equal("0", StripHours(Day(-1, 1)));
             Assert.Equal("8", StripHours(Day(-1, 2)));
         }
@@ -266,7 +264,7 @@ namespace ESAnywhere.Tests
             Assert.Equal(new[] { "Recall: Your timesheet has been approved.Please request your manager to unfreeze." }, Alerts);
             Assert.IsType<TimeSheetPageView>(Page);
 
-            PressBack();
+            Back();
             ShowWeek(-1);
             HeadlessHost.Run(() => Fab("Recall.png").Command.Execute(null));
             Assert.Single(Alerts);
