@@ -46,8 +46,8 @@ namespace ESAnywhere.ViewCells
                 var Radio_Button = new Image { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center };
 
                 // The image path comes from radioDisabled on the item; ConvertBack throws, so the
-                // TwoWay mode never writes a value back.
-                Radio_Button.SetBinding(Image.SourceProperty, new Binding("radioDisabled", BindingMode.TwoWay, converter: new StringToImageConverter()));
+                // binding is one way.
+                Radio_Button.SetBinding(Image.SourceProperty, new Binding("radioDisabled", BindingMode.OneWay, converter: new StringToImageConverter()));
 
                 custfreezed = new Label
                 {
