@@ -237,6 +237,19 @@ namespace ESAnywhere.ViewCells
 
 			View = parentGrid;
 
+			comments.TextChanged+=(sender1, e1)=>{
+				ExtendedEditor ext = sender1 as ExtendedEditor;
+				var str = ext.Text;
+				if(str.Length>100)
+				{
+					// Only the last character is removed. Pasting text that goes well past 100
+					// characters causes repeated trims, and each trim shows an alert.
+					str=str.Remove (str.Length-1);
+					ext.Text = str;
+					App.Locator.Leaves.dialogs.AlertAsync("Please enter character less than 100", "Message", "OK");
+				}
+			};
+
 			tap = new TapGestureRecognizer ();
 			zoom.GestureRecognizers.Add (tap);
 
@@ -373,22 +386,9 @@ namespace ESAnywhere.ViewCells
 				commentsLbl.Text = objPlanningItem.Comments.ToString ();
 			}
 
-			// SetPlanningValue subscribes a new handler on every call and never removes the old
-			// ones. If the method runs more than once on the same cell, one change will trigger
+			// SetPlanningValue subscribes a new hours handler on every call and never removes the
+			// old ones. If the method runs more than once on the same cell, one change will trigger
 			// several handlers.
-			comments.TextChanged+=(sender1, e1)=>{
-				ExtendedEditor ext = sender1 as ExtendedEditor;
-				var str = ext.Text;
-				if(str.Length>100)
-				{
-					// Only the last character is removed. Pasting text that goes well past 100
-					// characters causes repeated trims, and each trim shows an alert.
-					str=str.Remove (str.Length-1);
-					ext.Text = str;
-					App.Locator.Leaves.dialogs.AlertAsync("Please enter character less than 100", "Message", "OK");
-				}
-			};
-
 			hours.TextChanged += (sender1, e1) => {
 				// Clearing hours that were saved as positive marks the item for deletion. Typing
 				// the hours back in does not clear isDelete.
