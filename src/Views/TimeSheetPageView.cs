@@ -321,16 +321,16 @@ namespace ESAnywhere.Views
                 }
             };
 
-            // If any day of the shown week is before the first day of the month two months back,
-            // the back arrow is swapped for the blank box. For example, on any day in May, weeks
-            // that include a date before March 1 cannot go further back.
+            // If any day of the shown week is on or before the first day of the month two months
+            // back, the back arrow is swapped for the blank box. For example, on any day in May,
+            // weeks that include March 1 or an earlier date cannot go further back.
             for (int k = 0; k < tempList.Count; k++) {
 
                 DateTime today = DateTime.Now;
                 DateTime monthAndYear = new DateTime (today.Year, today.Month, 1);
                 
                 var firstAllowedTime = monthAndYear.AddMonths (-2);
-                if (tempList [k].CurrentDate < firstAllowedTime) {
+                if (tempList [k].CurrentDate <= firstAllowedTime) {
                     grid.Children.Remove (leftArrowLayout);
                     grid.Children.Add (BlankrightArrowLayout, 0, 0);
 
@@ -388,7 +388,7 @@ namespace ESAnywhere.Views
                         DateTime today1 = DateTime.Now;
                         DateTime monthAndYear = new DateTime (today1.Year, today1.Month, 1);
                         var firstAllowedTime = monthAndYear.AddMonths (-2);
-                        if (tempList [k].CurrentDate < firstAllowedTime) {
+                        if (tempList [k].CurrentDate <= firstAllowedTime) {
                             grid.Children.Remove (leftArrowLayout);
                             grid.Children.Add (BlankrightArrowLayout, 0, 0);
 
@@ -590,7 +590,7 @@ namespace ESAnywhere.Views
                             DateTime monthAndYear = new DateTime (today.Year, today.Month, 1);
                             
                             var firstAllowedTime = monthAndYear.AddMonths (-2);
-                            if (tempList [k].CurrentDate < firstAllowedTime) {
+                            if (tempList [k].CurrentDate <= firstAllowedTime) {
                                 grid.Children.Remove (leftArrowLayout);
                                 grid.Children.Add (BlankrightArrowLayout, 0, 0);
 
