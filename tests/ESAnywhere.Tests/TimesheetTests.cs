@@ -100,8 +100,6 @@ namespace ESAnywhere.Tests
         /// The phone's back button: the platform hands it to the navigation page, which asks the
         /// page on top and else pops it.
         /// </summary>
-        static void PressBack() => HeadlessHost.Run(() => Application.Current.MainPage.SendBackButtonPressed());
-
         static void ExpectAlert(string alert, Action action)
         {
             int before = Alerts.Length;
@@ -209,7 +207,7 @@ namespace ESAnywhere.Tests
             Label("Portal coding");
             Assert.Equal(RowsOf(monday, "8 ", "6 ", "0 ", "0 ", "8 "), Rows());
 
-            PressBack();
+            Back();
             Toolbar("Dashboard.png");
             OpenDay(Today, logIn: false);
             ExpectAlert("ES Anywhere: Timesheet for the selected customer is freezed for the month.", () => RecentTask(Today, "Audit report"));
@@ -310,7 +308,7 @@ namespace ESAnywhere.Tests
             var popup = HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<Editor>().First(e => !(e.Parent is Grid)));
             Assert.True(popup.Text == "Profile page" && !popup.IsEnabled);
 
-            PressBack();
+            Back();
             Toolbar("Dashboard.png");
             var lastMonth = new DateTime(Today.Year, Today.Month, 1).AddDays(-1);
             OpenDay(lastMonth, logIn: false);
@@ -338,9 +336,9 @@ namespace ESAnywhere.Tests
 
             OpenDay(Today, logIn: false);
             Click("Select Customer");
-            PressBack();
+            Back();
             Assert.IsType<TimeSheetPageView>(Page);
-            PressBack();
+            Back();
             Assert.IsType<WelcomePageView>(Page);
             Assert.Empty(Alerts);
         }
