@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESAnywhere.Host;
+using ESAnywhere.Models;
+using ESAnywhere.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ESAnywhere.Tests
+{
+    /// <summary>
+    /// Applying for leave by days and by hours, and cancelling a pending leave, from the
+    /// dashboard's side menu.
+    /// </summary>
+    public class LeaveTests : AppTest
+    {
+        /// <summary>
+        /// Selects an item of the side menu embedded in the dashboard.
+        /// </summary>
+        static void Menu(string name) => HeadlessHost.Run(() =>
+        {
+            var menu = Page.Descendants().OfType<ListView>().First(l => l.ItemsSource is IList<MenuItems>);
+            menu.SelectedItem = ((IList<MenuItems>)menu.ItemsSource).First(m => m.PageName == name);
+        });
+
+        static void Pick(string title, string item) => HeadlessHost.Run(() =>
+        {
+            var picker = Find<Picker>(p => p.Title == title);
+            picker.SelectedIndex = picker.Items.IndexOf(item);
+        });
+
+        static void Dates(DateTime start, DateTime end) => HeadlessHost.Run(() =>
+        {
+            var pickers = Page.Descendants().OfType<DatePicker>().ToList();
+            pickers[0].Date = start;
+            pickers[1].Date = end;
+        });
+
+        /// <summary>
+        /// The balance shown under a leave type on the apply page.
+        /// </summary>
+        static string Balance(string type) => HeadlessHost.Main.Invoke(() =>
+        {
+            var labels = Page.Descendants().OfType<Label>().ToList();
+            return labels[labels.FindIndex(l => l.Text == type) + 1].Text;
+        });
+
+        static string Last => Alerts.Last();
+
+        /// <summary>
+        /// The working day nearest today that the page's date pickers allow, with the day before it.
+        /// </summary>
+        static DateTime WorkDayNearToday()
+        {
+            var picker = Find<DatePicker>();
+            return Enumerable.Range(-6, 13).OrderBy(Math.Abs).Select(i => DateTime.Today.AddDays(i))
+                .First(d => d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday
+                    && d > picker.MinimumDate && d <= picker.MaximumDate);
+        }
+
+        static DateTime NextMonday => DateTime.Today.AddDays(8 - (int)DateTime.Today.DayOfWeek);
+
+        [Fact]
+        public void ApplyLeaveSendsTheRequestAndTheBalanceDrops()
+        {
+            LogIn("alice", "alice123");
+            Menu("Apply leave");
+
+            Assert.IsType<ApplyLeaveView>(Page);
+            Assert.Equal(new[] { "Casual Leave", "Earned Leave", "Sick Leave" }, Find<Picker>(p => p.Title == "Select Leave Type").Items);
+            Assert.Equal("10", Balance("Earned Leave"));
+            var day = WorkDayNearToday();
+            Click("APPLY");
+            Assert.Equal("Leave application: Please select the leave type", Last);
+            Pick("Select Leave Type", "Earned Leave");
+            Dates(day, day.AddDays(-1));
+            Assert.Equal("Leave application: Leave end date should be greater than or equal to the leave start date", Last);
+            Click("APPLY");
+            Assert.Equal("Leave application: Leave end date should be greater than or equal to the leave start date", Last);
+            Dates(day, day);
+            Click("APPLY");
+            Assert.Equal("Leave application: Please enter comments", Last);
+            HeadlessHost.Run(() => Find<Picker>(p => p.Title == "9AM").SelectedIndex = -1);
+            Click("APPLY");
+            Assert.Equal("Leave application: Please select the start time", Last);
+            Pick("9AM", "1PM");
+            HeadlessHost.Run(() => Find<Picker>(p => p.Title == "6PM").SelectedIndex = -1);
+            Click("APPLY");
+            Assert.Equal("Leave application: Please select the end time", Last);
+            Pick("6PM", "6PM");
+            Type(Find<Editor>(), "Bank work");
+            Click("APPLY");
+
+            Assert.IsType<WelcomePageView>(Page);
+            Menu("Apply leave");
+            Assert.Equal(9.5.ToString(), Balance("Earned Leave"));
+        }
+
+        [Fact]
+        public void ApplyLeaveShortOfBalanceAsksTheServersQuestionNoKeepsTheFormYesApplies()
+        {
+            LogIn("bob", "bob123", "Beta Works");
+            Menu("Apply leave");
+
+            Assert.Equal(new[] { "Annual Leave", "Sick Leave" }, Find<Picker>(p => p.Title == "Select Leave Type").Items);
+            Pick("Select Leave Type", "Annual Leave");
+            Dates(NextMonday, NextMonday.AddDays(2));
+            Type(Find<Editor>(), "Family visit");
+            HeadlessHost.Answers.Enqueue("No");
+            Click("APPLY");
+            Assert.Equal("Leave request:  " + Server.Leaves.Lop + " ", Last);
+            Assert.IsType<ApplyLeaveView>(Page);
+            Assert.Equal("1", Balance("Annual Leave"));
+
+            Click("APPLY");
+            Assert.IsType<WelcomePageView>(Page);
+            Menu("Apply leave");
+            Assert.Equal("0", Balance("Annual Leave"));
+        }
+
+        [Fact]
+        public void ApplyHourlyLeaveSendsTheHoursOfTheWorkingDays()
+        {
+            LogIn("carol", "carol123");
+            Menu("Apply leave");
+
+            Assert.IsType<ApplyPartialLeaveView>(Page);
+            Click("APPLY");
+            Assert.Equal("Message: Please select the leave type", Last);
+            Pick("Select Leave Type", "Personal");
+            Dates(NextMonday.AddDays(-1), NextMonday.AddDays(-2));
+            Assert.Equal("Leave application: Leave end date should be greater than or equal to the leave start date", Last);
+            Dates(NextMonday.AddDays(-1), NextMonday.AddDays(1));
+            Click("APPLY");
+            Assert.Equal("Message: Leave hours data has not been entered", Last);
+
+            // A row's labels: holiday flag, work hours, date, day.
+            var rows = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems.Cast<ViewCell>()
+                .Select(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text))).ToList());
+            Assert.Equal(new[] { "2/0/{0:yyyy-MM-dd}/Sunday", "0/8/{1:yyyy-MM-dd}/Monday", "0/8/{2:yyyy-MM-dd}/Tuesday" }
+                .Select(r => string.Format(r, NextMonday.AddDays(-1), NextMonday, NextMonday.AddDays(1))), rows);
+            Entry Hours(int row) => HeadlessHost.Main.Invoke(() =>
+                ((ViewCell)((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems[row]).View.Descendants().OfType<Entry>().First());
+            foreach (var (text, alert) in new[] { ("9", "Please enter hours less than or equal to Work Hours"), ("1.3", "Please enter data in multiples of 0.25."),
+                ("1.125", "Upto 2 Decimal values allowed."), ("x", "Please enter valid hours..") })
+            {
+                Type(Hours(1), text);
+                Assert.Equal("Message: " + alert, Last);
+                Assert.Equal("", Hours(1).Text);
+            }
+            Type(Hours(1), "2.5");
+            Type(Hours(2), "4");
+            Click("APPLY");
+            Assert.Equal("Message: Please enter the reason", Last);
+            Type(Find<Editor>(), "Doctor");
+            Click("APPLY");
+
+            Assert.IsType<WelcomePageView>(Page);
+            Menu("Cancel leave");
+            Assert.Contains("Hours : " + 6.5, Shown);
+        }
+
+        [Fact]
+        public void CancelLeaveAsksForAReasonAndConfirmationThenRestoresTheBalance()
+        {
+            LogIn("alice", "alice123");
+            Menu("Cancel leave");
+
+            Assert.IsType<CancelLeaveView>(Page);
+            Assert.Contains("Leave type : Casual Leave", Shown);
+            Click("CANCEL LEAVE");
+            Assert.Equal("Cancel Leave request: Please enter the reason for leave cancellation.", Last);
+            Type(Find<Editor>(), "Plans changed");
+            HeadlessHost.Answers.Enqueue("No");
+            Click("CANCEL LEAVE");
+            Assert.Equal("Cancel Leave request: Are you sure you want to cancel the leave request?", Last);
+            Assert.IsType<CancelLeaveView>(Page);
+            Click("CANCEL LEAVE");
+
+            Assert.IsType<WelcomePageView>(Page);
+            Menu("Cancel leave");
+            Assert.Equal("Cancel Leave request: There are no pending leaves to cancel", Last);
+            Assert.IsType<WelcomePageView>(Page);
+            Menu("Apply leave");
+            Assert.Equal("8", Balance("Casual Leave"));
+        }
+
+        [Fact]
+        public void DashboardImageAndBackGoBackToTheDashboard()
+        {
+            void ToDashboardAndBack(string item)
+            {
+                Menu(item);
+                Assert.IsNotType<WelcomePageView>(Page);
+                Toolbar("Dashboard.png");
+                Assert.IsType<WelcomePageView>(Page);
+                Menu(item);
+                Assert.IsNotType<WelcomePageView>(Page);
+                Back();
+                Assert.IsType<WelcomePageView>(Page);
+            }
+
+            LogIn("carol", "carol123", remember: false);
+            ToDashboardAndBack("Apply leave");
+            LogIn("alice", "alice123");
+            ToDashboardAndBack("Apply leave");
+            ToDashboardAndBack("Cancel leave");
+        }
+    }
+}
