@@ -79,9 +79,6 @@ namespace ESAnywhere.Tests
 
         static void EditFirstEntry() => Tap((View)Image("edit.png").Parent);
 
-        /// <summary>
-        /// The phone's back key, which the platform hands to the navigation page.
-        /// </summary>
         [Fact]
         public void BreakupShowsTheWeeksEntriesAndOpensAllDaysOrOneDay()
         {

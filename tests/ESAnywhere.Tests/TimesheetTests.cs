@@ -96,10 +96,6 @@ namespace ESAnywhere.Tests
         static void TapZoom(int row) =>
             Tap(HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<Image>().Where(i => (i.Source as FileImageSource)?.File == "Zoom.png").ElementAt(row)));
 
-        /// <summary>
-        /// The phone's back button: the platform hands it to the navigation page, which asks the
-        /// page on top and else pops it.
-        /// </summary>
         static void ExpectAlert(string alert, Action action)
         {
             int before = Alerts.Length;
