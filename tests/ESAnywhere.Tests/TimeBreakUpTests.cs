@@ -251,9 +251,9 @@ namespace ESAnywhere.Tests
         }
 
         [Fact]
-        public void RecallOfAnApprovedWeekAsksForTheManagerAndOfAWeekNotSubmittedSaysNothing()
+        public void RecallOfAnApprovedOrRejectedWeekSaysSoAndOfAWeekNotSubmittedSaysNothing()
         {
-            LogIn("alice", "alice123");
+            LogIn("alice", "alice123", remember: false);
             // Recall is disabled on an approved week; this is what its tap runs when the week was
             // approved after the page opened.
             ShowWeek(-2);
@@ -266,6 +266,11 @@ namespace ESAnywhere.Tests
             HeadlessHost.Run(() => Fab("Recall.png").Command.Execute(null));
             Assert.Single(Alerts);
             Assert.IsType<TimeSheetPageView>(Page);
+
+            LogIn("bob", "bob123", "Beta Works");
+            ShowWeek(-4);
+            HeadlessHost.Run(() => Fab("Recall.png").Command.Execute(null));
+            Assert.Equal("Recall: Your timesheet has been rejected.", Alerts.Last());
         }
 
         [Theory]
