@@ -27,13 +27,13 @@ public static class Leaves
         get("/PartialLeave.svc/IsPartialAllocated", r =>
         {
             var u = s.User(Q(r, "ResourceID"));
-            bool partial = u?.Partial == true;
-            var types = partial ? u.Leaves : new List<Leave>();
+            var types = u?.Partial == true ? u.Leaves : new List<Leave>();
+            bool partial = types.Count > 0;
             return Json(new
             {
                 Message = partial ? "" : "Leave is not allocated in hours",
                 leaveTypes = new { leaveTypes = types.Select(l => new { leaveType = l.Type, LeaveID = l.Id }) },
-                leaveBalance = types.FirstOrDefault()?.Balance ?? 0,
+                leaveBalance = types.FirstOrDefault(l => l.Type == "Vacation")?.Balance ?? 0,
                 isPartial = partial
             });
         });
@@ -65,7 +65,8 @@ public static class Leaves
             return Text("Leave applied successfully");
         });
 
-        // One row per day: weekends are holidays (2, no work hours); weekdays 8 work hours.
+        // One row per day: weekends are holidays (2, no work hours); weekdays 8 work hours, and a
+        // weekday already holding hourly leave is locked (1) with its booked hours.
         get("/PartialLeave.svc/GetPartialLeaveDetails", r =>
         {
             string rid = Q(r, "ResourceID");
@@ -75,10 +76,11 @@ public static class Leaves
             for (var d = from; d <= to; d = d.AddDays(1))
             {
                 bool work = Store.IsWorkDay(d);
+                double booked = s.BookedHours(rid, d);
                 rows.Add(new
                 {
-                    Date = Store.Ymd(d), Day = d.DayOfWeek.ToString(), IsHoliday = work ? 0 : 2,
-                    WorkHours = work ? 8.0 : 0, LeaveHours = s.BookedHours(rid, d)
+                    Date = Store.Ymd(d), Day = d.DayOfWeek.ToString(), IsHoliday = !work ? 2 : booked > 0 ? 1 : 0,
+                    WorkHours = work ? 8.0 : 0, LeaveHours = booked
                 });
             }
             return Json(new { Message = "", PartialLeaveList_Main = rows });

@@ -128,6 +128,8 @@ namespace ESAnywhere.Tests
             Assert.IsType<ApplyPartialLeaveView>(Page);
             Click("APPLY");
             Assert.Equal("Message: Please select the leave type", Last);
+            Pick("Select Leave Type", "Vacation");
+            Assert.Equal("40", Balance("Vacation"));
             Pick("Select Leave Type", "Personal");
             Dates(NextMonday.AddDays(-1), NextMonday.AddDays(-2));
             Assert.Equal("Leave application: Leave end date should be greater than or equal to the leave start date", Last);
@@ -159,6 +161,30 @@ namespace ESAnywhere.Tests
             Assert.IsType<WelcomePageView>(Page);
             Menu("Cancel leave");
             Assert.Contains("Hours : " + 6.5, Shown);
+
+            // A second request over a booked day leaves that day as it was.
+            Toolbar("Dashboard.png");
+            Menu("Apply leave");
+            Pick("Select Leave Type", "Personal");
+            Dates(NextMonday, NextMonday.AddDays(2));
+            Type(Hours(2), "3");
+            Type(Find<Editor>(), "Doctor again");
+            Click("APPLY");
+            Menu("Cancel leave");
+            Assert.Contains("Hours : " + 6.5, Shown);
+            Assert.Contains("Hours : " + 3, Shown);
+        }
+
+        [Fact]
+        public void ApplyLeaveWithNoLeaveTypesSaysTheyAreNotAssigned()
+        {
+            StartServer(seed => seed.Replace("{ \"Type\": \"Vacation\", \"Id\": 6, \"Balance\": 40 },", "")
+                .Replace("{ \"Type\": \"Personal\", \"Id\": 7, \"Balance\": 16 }", ""));
+            LogIn("carol", "carol123");
+            Menu("Apply leave");
+
+            Assert.Equal("Apply Leave: The leaves have not been assigned to you.Please contact admin.", Last);
+            Assert.IsType<WelcomePageView>(Page);
         }
 
         [Fact]
