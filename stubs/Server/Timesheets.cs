@@ -151,7 +151,7 @@ public static class Timesheets
                 .GroupBy(e => e.Date).OrderBy(g => g.Key).Select(g => new
                 {
                     Hours = g.Sum(e => e.Hours), Day = g.Key.DayOfWeek.ToString(), Date = Store.Ymd(g.Key),
-                    ResultList = g.OrderBy(e => e.Task).Select(e => BreakupRow(s.Tasks[e.Task], e))
+                    ResultList = g.OrderBy(e => e.Task).Select(e => BreakupRow(s.Tasks[e.Task], e, Approver(s.WeekOf(e.Rid, sat))))
                 }).ToList();
             return Json(new { ResultList = days, ResultMessage = days.Count == 0 ? "No records found" : "" });
         });
@@ -226,12 +226,16 @@ public static class Timesheets
         }));
     }
 
-    static object BreakupRow(TaskRef t, Entry e) => new
+    // The comment of the week's latest approval or rejection.
+    static string Approver(Week w) =>
+        w.Trail.Where(t => t.Status is "Approved" or "Rejected").OrderBy(t => t.At).LastOrDefault()?.Comments ?? "";
+
+    static object BreakupRow(TaskRef t, Entry e, string approver) => new
     {
         CustomerName = t.Customer.Name, CustomerID = int.Parse(t.Customer.Id),
         ActivityName = t.Activity.Name, ActivityID = t.Activity.Id,
         ProjectName = t.Project.Name, ProjectID = t.Project.Id,
         TaskName = t.Task.Name, TaskID = t.Task.Id, TaskHours = e.Hours,
-        ApproverComments = "", UserComments = e.Comment, Date = Store.Ymd(e.Date)
+        ApproverComments = approver, UserComments = e.Comment, Date = Store.Ymd(e.Date)
     };
 }

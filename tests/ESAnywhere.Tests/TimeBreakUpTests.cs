@@ -129,6 +129,7 @@ namespace ESAnywhere.Tests
             EditFirstEntry();
 
             Assert.Contains("EDIT Portal coding", Seen());
+            Assert.DoesNotContain(Seen(), t => t.StartsWith("Approver Comments"));
             Assert.Equal("8", Find<Entry>().Text);
             Click("UPDATE");
             Assert.Equal("Edit entry: No changes done.", Alerts.Last());
@@ -155,6 +156,17 @@ namespace ESAnywhere.Tests
             EditFirstEntry();
             Assert.Equal(Freezed, Alerts.Last());
             Assert.DoesNotContain(Seen(), t => t.StartsWith("EDIT"));
+        }
+
+        [Fact]
+        public void EditingAnEntryOfARejectedWeekShowsTheApproversComment()
+        {
+            LogIn("bob", "bob123", "Beta Works");
+            ShowWeek(-4);
+            Tap(Label("Expand All"));
+            EditFirstEntry();
+
+            Assert.Contains("Approver Comments : Hours missing on Friday", Seen());
         }
 
         [Fact]
