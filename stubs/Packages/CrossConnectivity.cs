@@ -1,5 +1,6 @@
 // Stand-in for the Xam.Plugin.Connectivity package: connectivity is read from the machine's
-// network interfaces, and a remote host is reachable when a TCP connection to it opens in time.
+// network interfaces other than loopback, and a remote host is reachable when a TCP connection
+// to it opens in time.
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -20,7 +21,8 @@ namespace Plugin.Connectivity
             get
             {
                 return NetworkInterface.GetAllNetworkInterfaces()
-                    .Any(n => n.OperationalStatus == OperationalStatus.Up);
+                    .Any(n => n.OperationalStatus == OperationalStatus.Up
+                        && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
             }
         }
 
