@@ -147,11 +147,12 @@ public static class Timesheets
         get("/TimesheetBreakup.svc/GetTimeBreakUPDetails", r =>
         {
             var sat = Store.Saturday(QDate(r, "InputDate"));
+            var approver = Approver(s.WeekOf(Q(r, "ResourceID"), sat));
             var days = s.Of(Q(r, "ResourceID")).Where(e => e.Date > sat.AddDays(-7) && e.Date <= sat)
                 .GroupBy(e => e.Date).OrderBy(g => g.Key).Select(g => new
                 {
                     Hours = g.Sum(e => e.Hours), Day = g.Key.DayOfWeek.ToString(), Date = Store.Ymd(g.Key),
-                    ResultList = g.OrderBy(e => e.Task).Select(e => BreakupRow(s.Tasks[e.Task], e, Approver(s.WeekOf(e.Rid, sat))))
+                    ResultList = g.OrderBy(e => e.Task).Select(e => BreakupRow(s.Tasks[e.Task], e, approver))
                 }).ToList();
             return Json(new { ResultList = days, ResultMessage = days.Count == 0 ? "No records found" : "" });
         });
