@@ -30,12 +30,12 @@ namespace ESAnywhere.Tests
             picker.SelectedIndex = picker.Items.IndexOf(item);
         });
 
-        static void Dates(DateTime start, DateTime end) => HeadlessHost.Run(() =>
+        // Picks the start date, lets the list it loads arrive, then picks the end date, as a user would.
+        static void Dates(DateTime start, DateTime end)
         {
-            var pickers = Page.Descendants().OfType<DatePicker>().ToList();
-            pickers[0].Date = start;
-            pickers[1].Date = end;
-        });
+            HeadlessHost.Run(() => Page.Descendants().OfType<DatePicker>().First().Date = start);
+            HeadlessHost.Run(() => Page.Descendants().OfType<DatePicker>().ElementAt(1).Date = end);
+        }
 
         /// <summary>
         /// The balance shown under a leave type on the apply page.
