@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ESAnywhere.Host;
+using ESAnywhere.Models;
 using Microsoft.AspNetCore.Builder;
 using Xamarin.Forms;
 
@@ -90,6 +92,15 @@ namespace ESAnywhere.Tests
         protected static void Type(View entry, string text) => HeadlessHost.Run(() => ((InputView)entry).Text = text);
 
         protected static void Back() => HeadlessHost.PressBack();
+
+        /// <summary>
+        /// Selects an item of the side menu embedded in the dashboard.
+        /// </summary>
+        protected static void Menu(string name) => HeadlessHost.Run(() =>
+        {
+            var menu = Page.Descendants().OfType<ListView>().First(l => l.ItemsSource is IList<MenuItems>);
+            menu.SelectedItem = ((IList<MenuItems>)menu.ItemsSource).First(m => m.PageName == name);
+        });
 
         /// <summary>
         /// Starts the app and logs in on its login page.

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ESAnywhere.Host;
-using ESAnywhere.Models;
 using ESAnywhere.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -15,15 +13,6 @@ namespace ESAnywhere.Tests
     /// </summary>
     public class LeaveTests : AppTest
     {
-        /// <summary>
-        /// Selects an item of the side menu embedded in the dashboard.
-        /// </summary>
-        static void Menu(string name) => HeadlessHost.Run(() =>
-        {
-            var menu = Page.Descendants().OfType<ListView>().First(l => l.ItemsSource is IList<MenuItems>);
-            menu.SelectedItem = ((IList<MenuItems>)menu.ItemsSource).First(m => m.PageName == name);
-        });
-
         static void Pick(string title, string item) => HeadlessHost.Run(() =>
         {
             var picker = Find<Picker>(p => p.Title == title);

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ESAnywhere.Controls;
 using ESAnywhere.Host;
-using ESAnywhere.Models;
 using ESAnywhere.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -14,15 +12,6 @@ namespace ESAnywhere.Tests
     public class LoginTests : AppTest
     {
         static Entry UserName => Find<Entry>(e => e.Placeholder == "Username");
-
-        static void SelectMenu(string name)
-        {
-            HeadlessHost.Run(() =>
-            {
-                var menu = App.Locator.Welcome.MenuList;
-                menu.SelectedItem = ((IEnumerable<MenuItems>)menu.ItemsSource).First(m => m.PageName == name);
-            });
-        }
 
         [Fact]
         public void LogInOpensTheDashboardWithNamePhotoAndEntryStatuses()
@@ -126,12 +115,12 @@ namespace ESAnywhere.Tests
         {
             LogIn("alice", "alice123");
             HeadlessHost.Answers.Enqueue("No");
-            SelectMenu("Logout");
+            Menu("Logout");
             Assert.IsType<WelcomePageView>(Page);
             Assert.Contains(": Are you sure you want to logout?", Alerts);
 
             HeadlessHost.Answers.Enqueue("Yes");
-            SelectMenu("Logout");
+            Menu("Logout");
 
             Assert.IsType<LoginPage>(Page);
             HeadlessHost.Start();
