@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using ESAnywhere.Controls;
 using ESAnywhere.Core.Device;
@@ -38,6 +39,8 @@ namespace ESAnywhere.Host
         public static string DataFolder { get; private set; }
 
         static bool initialized;
+
+        static readonly ConditionalWeakTable<Cell, object> appeared = new ConditionalWeakTable<Cell, object>();
 
         /// <summary>
         /// Starts the app as a phone would: a new run of it, shown on its main page.
@@ -158,7 +161,26 @@ namespace ESAnywhere.Host
                 visual.IsPlatformEnabled = true;
                 if (visual is NavigationPage navigation)
                     Follow(navigation);
+                if (visual is ListView list)
+                    Follow(list);
             }
+        }
+
+        /// <summary>
+        /// Each cell of a list appears once, as a list renderer shows it: the cells there now,
+        /// and those a change of the list's items brings.
+        /// </summary>
+        static void Follow(ListView list)
+        {
+            var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            void show()
+            {
+                foreach (Cell cell in cells.Cast<Cell>().ToList())
+                    if (appeared.TryAdd(cell, null))
+                        cell.SendAppearing();
+            }
+            cells.CollectionChanged += (sender, e) => show();
+            show();
         }
 
         /// <summary>

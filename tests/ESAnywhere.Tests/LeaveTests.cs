@@ -156,6 +156,10 @@ namespace ESAnywhere.Tests
             Menu("Apply leave");
             Pick("Select Leave Type", "Personal");
             Dates(NextMonday, NextMonday.AddDays(2));
+            // The booked days show their hours locked; the free day keeps its entry.
+            var locked = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems.Cast<ViewCell>()
+                .Select(c => c.View.Descendants().OfType<Entry>().Any() ? "entry" : "locked " + c.View.Descendants().OfType<Label>().Last().Text).ToList());
+            Assert.Equal(new[] { "locked 2.5", "locked 4", "entry" }, locked);
             Type(Hours(2), "3");
             Type(Find<Editor>(), "Doctor again");
             Click("APPLY");
