@@ -69,6 +69,12 @@ namespace ESAnywhere.Tests
             return HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<T>().First(e => match == null || match(e)));
         }
 
+        /// <summary>
+        /// Reads each row of the page's first list, on the main thread.
+        /// </summary>
+        protected static List<T> Rows<T>(Func<ViewCell, T> read) => HeadlessHost.Main.Invoke(() =>
+            ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems.Cast<ViewCell>().Select(read).ToList());
+
         protected static Label Label(string text) => Find<Label>(l => l.Text == text);
 
         protected static Image Image(string source) => Find<Image>(i => (i.Source as FileImageSource)?.File == source);

@@ -127,12 +127,10 @@ namespace ESAnywhere.Tests
             Assert.Equal("Message: Leave hours data has not been entered", Last);
 
             // A row's labels: holiday flag, work hours, date, day.
-            var rows = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems.Cast<ViewCell>()
-                .Select(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text))).ToList());
+            var rows = Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text)));
             Assert.Equal(new[] { "2/0/{0:yyyy-MM-dd}/Sunday", "0/8/{1:yyyy-MM-dd}/Monday", "0/8/{2:yyyy-MM-dd}/Tuesday" }
                 .Select(r => string.Format(r, NextMonday.AddDays(-1), NextMonday, NextMonday.AddDays(1))), rows);
-            Entry Hours(int row) => HeadlessHost.Main.Invoke(() =>
-                ((ViewCell)((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems[row]).View.Descendants().OfType<Entry>().First());
+            Entry Hours(int row) => HeadlessHost.Main.Invoke(() => Rows(c => c)[row].View.Descendants().OfType<Entry>().First());
             foreach (var (text, alert) in new[] { ("9", "Please enter hours less than or equal to Work Hours"), ("1.3", "Please enter data in multiples of 0.25."),
                 ("1.125", "Upto 2 Decimal values allowed."), ("x", "Please enter valid hours..") })
             {
@@ -157,8 +155,7 @@ namespace ESAnywhere.Tests
             Pick("Select Leave Type", "Personal");
             Dates(NextMonday, NextMonday.AddDays(2));
             // The booked days show their hours locked; the free day keeps its entry.
-            var locked = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems.Cast<ViewCell>()
-                .Select(c => c.View.Descendants().OfType<Entry>().Any() ? "entry" : "locked " + c.View.Descendants().OfType<Label>().Last().Text).ToList());
+            var locked = Rows(c => c.View.Descendants().OfType<Entry>().Any() ? "entry" : "locked " + c.View.Descendants().OfType<Label>().Last().Text);
             Assert.Equal(new[] { "locked 2.5", "locked 4", "entry" }, locked);
             Type(Hours(2), "3");
             Type(Find<Editor>(), "Doctor again");

@@ -109,8 +109,7 @@ namespace ESAnywhere.Tests
             LogIn("alice", "alice123");
             var calendar = Find<CalendarView>();
             var main = HeadlessHost.Main.Invoke(() => (View)((ContentPage)Page).Content);
-            string[] menu = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems
-                .Select(c => ((ViewCell)c).View.Descendants().OfType<Label>().First().Text).ToArray());
+            var menu = Rows(c => c.View.Descendants().OfType<Label>().First().Text);
 
             Toolbar("menu.png");
             Assert.True(main.X < 0 && !calendar.IsVisible);
@@ -169,7 +168,7 @@ namespace ESAnywhere.Tests
             OpenDay(Today);
             Click("Select Customer");
             var list = Find<ListView>();
-            var rows = HeadlessHost.Main.Invoke(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<ViewCell>().ToList());
+            var rows = Rows(c => c);
             Assert.Equal(new[] { "Acme Corp SelectionButtonDisabled.png", "Globex Freezed.png", "Initech SelectionButtonDisabled.png" },
                 HeadlessHost.Main.Invoke(() => rows.Select(r => r.View.Descendants().OfType<Label>().First().Text + " "
                     + ((FileImageSource)r.View.Descendants().OfType<Image>().First().Source).File).ToArray()));
@@ -309,7 +308,7 @@ namespace ESAnywhere.Tests
             var lastMonth = new DateTime(Today.Year, Today.Month, 1).AddDays(-1);
             OpenDay(lastMonth, logIn: false);
             Click("Select Customer");
-            HeadlessHost.Run(() => Find<ListView>().NotifyRowTapped(1, ((ITemplatedItemsView<Cell>)Find<ListView>()).TemplatedItems[1]));
+            HeadlessHost.Run(() => Find<ListView>().NotifyRowTapped(1, Rows(c => c)[1]));
             TapText("Consulting");
             TapText("Globex Audit");
             TapText("Audit report");
