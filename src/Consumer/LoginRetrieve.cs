@@ -17,6 +17,7 @@ namespace ESAnywhere.Consumer
 			
 			try{
 				password = WebUtility.UrlEncode(password);
+				username = WebUtility.UrlEncode(username);
 				string result=await Connect.GetData("http://leave-service.example:8087/LogInAuthenticate.svc/","GetAuthenticated",username,password,compId);
 				var Result=JsonConvert.DeserializeObject<Authentication>(result);
 				return Result;

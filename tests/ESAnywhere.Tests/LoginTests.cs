@@ -23,6 +23,11 @@ namespace ESAnywhere.Tests
             Assert.True(File.Exists(Path.Combine(HeadlessHost.DataFolder, "1001.png")));
             Assert.IsType<StreamImageSource>(Find<CircleImage>().Source);
             Assert.Contains(Find<CalendarView>().ESLogStatus, s => s.MapValue == 1 && s.MappingDate < DateTime.Today);
+
+            // A user name holding a character that means something in a URL goes out as typed.
+            StartServer(seed => seed.Replace("\"alice\"", "\"alice+es\""));
+            LogIn("alice+es", "alice123");
+            Assert.IsType<WelcomePageView>(Page);
         }
 
         [Fact]
