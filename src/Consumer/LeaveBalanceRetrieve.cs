@@ -170,7 +170,7 @@ namespace ESAnywhere.Consumer
                     {
                         client.BaseAddress = new Uri ("http://leave-service.example:8087/LeaveApplication.svc/LeaveCancelRequest?ResourceID="+ ResourceID + "&TransactionID="+ TransactionID + "&WorkLocation=" + WorkLocation + "&Reason="+Reason + "&CompID=" + App.Locator.Login.CurrentComapnyID);
                         HttpResponseMessage response = await client.GetAsync ("LeaveCancelRequest?ResourceID=" +ResourceID + "&TransactionID="+ TransactionID + "&WorkLocation=" + WorkLocation+ "&Reason="+Reason + "&CompID=" + App.Locator.Login.CurrentComapnyID);
-                        if (response.Content.ReadAsStringAsync().Result.Contains("1") )
+                        if (response.IsSuccessStatusCode && response.Content.ReadAsStringAsync().Result.Trim('"') == "1")
                         {
                             return "1";
                         }
@@ -184,7 +184,7 @@ namespace ESAnywhere.Consumer
                     {
                         client.BaseAddress = new Uri ("http://leave-service.example:8087/LeaveApplication.svc/LeaveCancelRequest?ResourceID="+ ResourceID + "&TransactionID="+ TransactionID + "&WorkLocation=" + WorkLocation + "&Reason="+Reason + "&CompID=" + App.Locator.Login.CurrentComapnyID);
                         HttpResponseMessage response = await client.GetAsync ("LeaveCancelRequest?ResourceID=" +ResourceID + "&TransactionID="+ TransactionID + "&WorkLocation=" + WorkLocation+ "&Reason="+Reason + "&CompID=" + App.Locator.Login.CurrentComapnyID);
-                        if (response.Content.ReadAsStringAsync().Result.Contains("1") )
+                        if (response.IsSuccessStatusCode && response.Content.ReadAsStringAsync().Result.Trim('"') == "1")
                         {
                             return "1";
                         }

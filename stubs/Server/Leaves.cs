@@ -123,13 +123,14 @@ public static class Leaves
             })
         }));
 
-        // Cancels one of the resource's pending requests and gives back what it took: "1", else "0".
+        // Cancels one of the resource's pending requests and gives back what it took: "1", else a
+        // fault status naming the request.
         get("/LeaveApplication.svc/LeaveCancelRequest", r =>
         {
             string rid = Q(r, "ResourceID");
             var q = s.Requests.FirstOrDefault(q => q.Rid == rid && !q.Cancelled && q.Id.ToString() == Q(r, "TransactionID"));
             var lv = s.User(rid)?.Leaves.FirstOrDefault(l => l.Id == q?.LeaveId);
-            if (q == null || lv == null) return Text("0");
+            if (q == null || lv == null) return Text("Leave request " + Q(r, "TransactionID") + " cannot be cancelled", 400);
             q.Cancelled = true;
             q.Reason = Q(r, "Reason");
             lv.Balance += q.Charged;

@@ -192,6 +192,12 @@ namespace ESAnywhere.Tests
             Click("CANCEL LEAVE");
             Assert.Equal("Cancel Leave request: Are you sure you want to cancel the leave request?", Last);
             Assert.IsType<CancelLeaveView>(Page);
+            // A request the server no longer holds is refused, and the app says so.
+            StartServer(seed => seed.Replace("\"TransactionID\": 501", "\"TransactionID\": 502"));
+            Click("CANCEL LEAVE");
+            Assert.Equal("Cancel Leave request: Failed to cancel the leave request", Last);
+            Assert.IsType<CancelLeaveView>(Page);
+            StartServer();
             Click("CANCEL LEAVE");
 
             Assert.IsType<WelcomePageView>(Page);
