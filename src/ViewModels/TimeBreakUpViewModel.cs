@@ -100,13 +100,11 @@ namespace ESAnywhere.ViewModels
         public int GetButtonStatus()
         { 
             int ButtonStatus=0;        
-            // UnFreezed is compared without ToLower here, unlike the other flags, so "No" with a
-            // capital letter skips state 6.
             if (status.Submitted.ToLower() == "no" &&
                  status.Recall.ToLower() == "no" &&
                   status.Approved.ToLower() == "yes" &&
                    status.Rejected.ToLower() == "no" &&
-                   status.UnFreezed == "no")
+                   status.UnFreezed.ToLower() == "no")
             {
                 ButtonStatus=6;
             }

@@ -287,6 +287,7 @@ namespace ESAnywhere.Tests
 
         [Theory]
         [InlineData("no", "no", "yes", "no", "no", 6, false, false)]
+        [InlineData("no", "no", "yes", "no", "No", 6, false, false)]
         [InlineData("no", "no", "no", "no", "yes", 7, true, false)]
         [InlineData("no", "no", "no", "yes", "no", 4, true, false)]
         [InlineData("yes", "yes", "no", "no", "no", 0, true, true)]
