@@ -165,9 +165,9 @@ namespace ESAnywhere.ViewModels
             {
                 int limit_hrs = 24;
                 double hourVal = 0;
-                // Parses a second time after swapping the app decimal separator, which can differ
-                // from the comma replaced above.
-                hourVal =Double.Parse(hrs.Replace(ESGlobalSettings.gStrDecimal_Seperator,"."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                // Parses a second time after swapping the comma, as above, and the app decimal
+                // separator.
+                hourVal =Double.Parse(hrs.Replace(",", ".").Replace(ESGlobalSettings.gStrDecimal_Seperator,"."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
 
                 if (hourVal > limit_hrs) { return "Please enter hours less than or equal to 24."; }
 
