@@ -43,7 +43,7 @@ namespace ESAnywhere.Consumer
 			{
 				get
 				{
-					return Convert.ToDateTime(_date).ToString("dd-MMM-yyyy", myCI);
+					return Convert.ToDateTime(_date, myCI).ToString("dd-MMM-yyyy", myCI);
 				}
 				set
 				{
