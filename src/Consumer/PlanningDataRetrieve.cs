@@ -114,13 +114,21 @@ namespace ESAnywhere.Consumer
         public async static Task<bool> PostMonthList(int taskID, int resourceId, DateTime date)
         {
             // This sends ESGlobalSettings.UpdateList as the log entries, not a list passed in.
-            // SourceOfData and CompID are not set here, so they are sent as 0.
             try
             {
+                int SourceofDataValue = (int)ESAnyWhere.SourceOfData.Windows;
+
+                if (Device.OS == TargetPlatform.Android)
+                {
+                    SourceofDataValue = (int)ESAnyWhere.SourceOfData.Android;
+                }
+
                 InputLogTImeDataListNew InputLogTIme = new InputLogTImeDataListNew();
                 InputLogTIme.MainTaskID = taskID;
                 InputLogTIme.MainResourceID = resourceId;
                 InputLogTIme.MainDate = App.Locator.Login.ConvertDateTime(date);
+                InputLogTIme.SourceOfData = SourceofDataValue;
+                InputLogTIme.CompID = App.Locator.Login.CurrentComapnyID;
 
                 // When UpdateList is null, jsonData stays null and is serialized as JSON null.
                 if(ESGlobalSettings.UpdateList != null)
