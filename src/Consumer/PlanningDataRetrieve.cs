@@ -63,8 +63,8 @@ namespace ESAnywhere.Consumer
                         client.Timeout = TimeSpan.FromMilliseconds(200000);
                         client.BaseAddress = new Uri(theUrl);
                         var response = await client.GetAsync(theUrlC);
-                        // The status code is not checked. Any reply that parses as JSON is
-                        // returned as a PlanningTask.
+                        // An error status throws here and becomes null in the catch block.
+                        response.EnsureSuccessStatusCode();
                         return JsonConvert.DeserializeObject<PlanningTask>(response.Content.ReadAsStringAsync().Result);
                     }
                 }
@@ -75,6 +75,7 @@ namespace ESAnywhere.Consumer
                         client.Timeout = TimeSpan.FromMilliseconds(200000);
                         client.BaseAddress = new Uri(theUrl);
                         var response = await client.GetAsync(theUrlC);
+                        response.EnsureSuccessStatusCode();
                         return JsonConvert.DeserializeObject<PlanningTask>(response.Content.ReadAsStringAsync().Result);
                     }
                 }
