@@ -71,8 +71,7 @@ namespace ESAnywhere.ViewModels
         }
         public Task PVAlert(string title, string message)
         {
-            dialogs.Alert(message, title, "OK");
-            return null;
+            return dialogs.AlertAsync(message, title, "OK");
         }
         public string MonthName(string Date)
         {
