@@ -131,7 +131,7 @@ namespace ESAnywhere.ViewModels
                                 imageArray = await httpClient.GetByteArrayAsync("http://photos.example:8087/Profile_Photos/CompanyB/" + ESGlobalSettings.authentication.ResourceID + ".png");
                             }
                             string pPath = string.Empty;
-                            if (imageArray.Length != 0 && imageArray != null)
+                            if (imageArray != null && imageArray.Length != 0)
                             {
                                 pPath = circleImageObj.GetResourcePath(ESGlobalSettings.authentication.ResourceID + ".png");
                             }
