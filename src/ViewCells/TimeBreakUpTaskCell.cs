@@ -79,16 +79,16 @@ namespace ESAnywhere.ViewCells
 				var status=App.Locator.TimeBreakUp.GetButtonStatus();
 				
 				// Status 5 or 2 means the timesheet is frozen. Editing is refused, and
-				// showComments is not toggled.
+				// showComments is not set.
 				if(status==5 || status==2)
 				{
 					await App.Locator.Leaves.dialogs.AlertAsync("Sorry,timesheet is freezed","Message","OK");
 					return;
 				}
 
-				// Taps alternate, so only every other tap sends "Edit". The second tap just resets
-				// the toggle.
-				showComments = !showComments;
+				// Each tap sends "Edit", also one made after the popup was closed without a
+				// change.
+				showComments = true;
 
 				if (showComments)
 					Xamarin.Forms.MessagingCenter.Send<TimeBreakUpTaskCell,ResultDetails> (this, "Edit",result);

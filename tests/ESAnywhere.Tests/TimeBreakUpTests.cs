@@ -131,6 +131,10 @@ namespace ESAnywhere.Tests
             Assert.Contains("EDIT Portal coding", Seen());
             Assert.DoesNotContain(Seen(), t => t.StartsWith("Approver Comments"));
             Assert.Equal("8", Find<Entry>().Text);
+            Tap(Image("Clear.png"));
+            Assert.DoesNotContain("EDIT Portal coding", Seen());
+            EditFirstEntry();
+            Assert.Contains("EDIT Portal coding", Seen());
             Click("UPDATE");
             Assert.Equal("Edit entry: No changes done.", Alerts.Last());
             foreach (var (hours, message) in new[] { ("abc", "Please enter valid hours."), ("25", "Please enter hours less than or equal to 24."),
