@@ -141,8 +141,7 @@ namespace ESAnywhere.ViewCells
                         NavigationPage.SetHasBackButton(logPlanView, true);
                         await App.Locator.TimeSheet.Navigation.PushAsync(logPlanView);
                         // Hide runs only after a successful push; if loading or navigation
-                        // throws, the catch reports the error and the loading indicator stays
-                        // shown.
+                        // throws, the catch reports the error and hides the loading indicator.
                         loadingService.Hide();
                     }
                     else
@@ -186,9 +185,11 @@ namespace ESAnywhere.ViewCells
             }
             catch (Exception ex)
             {
-                // Any failure in the tap handler is reported to Insights and otherwise
-                // swallowed, so the user sees no error.
+                // Any failure in the tap handler is reported to Insights; the loading indicator
+                // is hidden and the user gets the offline message.
                 Insights.Report(ex);
+                loadingService.Hide();
+                new GeneralAlert().AlertMsg("ES Anywhere", "Sorry, no Internet connectivity detected. Please reconnect and try again", "OK");
             }
         }
 

@@ -102,8 +102,8 @@ namespace ESAnywhere.ViewCells
                         NavigationPage.SetBackButtonTitle(timeBreakUpPage, "");
                         NavigationPage.SetHasBackButton(timeBreakUpPage, true);
                         await App.Locator.TimeSheet.Navigation.PushAsync(timeBreakUpPage);
-                        // If a call above throws, this Hide is skipped and the exception is only
-                        // reported, so the loading indicator may stay on screen.
+                        // If a call above throws, this Hide is skipped and the catch hides the
+                        // loading indicator instead.
                         loadingService.Hide();
                     }
                     else
@@ -127,6 +127,8 @@ namespace ESAnywhere.ViewCells
                 catch (System.Exception e)
                 {
                     Xamarin.Insights.Report(e);
+                    DependencyService.Get<ILoadingService>().Hide();
+                    new GeneralAlert().AlertMsg("ES Anywhere", "Sorry, no Internet connectivity detected. Please reconnect and try again", "OK");
                 }
             };
 

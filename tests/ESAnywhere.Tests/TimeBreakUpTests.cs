@@ -108,6 +108,15 @@ namespace ESAnywhere.Tests
             Tap(Label("Collapse All"));
             Assert.DoesNotContain("Ticket triage", Seen());
             Assert.Contains("Expand All", Seen());
+
+            // With the server down the day says so and opens again once it is back.
+            Back();
+            StopServer();
+            Tap(StripDay(Day(-1, 1)));
+            Assert.Equal("ES Anywhere: Sorry, no Internet connectivity detected. Please reconnect and try again", Alerts.Last());
+            StartServer();
+            Tap(StripDay(Day(-1, 1)));
+            Assert.IsType<TimeBreakUpPageView>(Page);
         }
 
         [Fact]

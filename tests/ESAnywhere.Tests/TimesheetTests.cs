@@ -211,6 +211,13 @@ namespace ESAnywhere.Tests
             Toolbar("Dashboard.png");
             OpenDay(FirstShown, logIn: false);
             ExpectAlert("ES Anywhere: No Recent Tasks", () => Click("Recent tasks as of: " + FirstShown.ToString("dd-MM-yyyy")));
+
+            Toolbar("Dashboard.png");
+            OpenDay(monday, logIn: false);
+            Click("Recent tasks as of: " + monday.ToString("dd-MM-yyyy"));
+            StopServer();
+            ExpectAlert("ES Anywhere: Sorry, no Internet connectivity detected. Please reconnect and try again", () => TapText(t => t.EndsWith("/Portal coding")));
+            Assert.IsType<TimeSheetPageView>(Page);
         }
 
         [Fact]
