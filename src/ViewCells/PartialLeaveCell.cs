@@ -185,8 +185,8 @@ namespace ESAnywhere.ViewCells
             {
                 
                 // TextUnFocus is set by TextChanged when the text ends in a single decimal digit
-                // of 7, 2 or 5. In that case the value was published unchecked while typing, so it
-                // is published as is here and the flag is cleared.
+                // of 7, 2 or 5. In that case TextChanged left the quarter check to this handler,
+                // so only that check is made here and the flag is cleared.
                 if (!ESGlobalSettings.TextUnFocus)
                 {
                     // The separator is read again on each unfocus so that the "0.0" comparison and
@@ -270,6 +270,7 @@ namespace ESAnywhere.ViewCells
                                                 messageModel.Date = Date.Text;
                                                 messageModel.LeaveHours = "0";
                                                 MessagingCenter.Send(this, "abc", messageModel);
+                                                return;
                                             }
                                             else
                                             {
@@ -339,13 +340,24 @@ namespace ESAnywhere.ViewCells
                     var messageModel = new MessagingCenterData();
                     messageModel.Date = Date.Text;
                     messageModel.LeaveHours = WorkHours.Text;
+                    // A value left as typed, such as "1.2", that is not a quarter is rejected
+                    // like in the branch above.
+                    double DeferredHrs = 0;
+                    if (double.TryParse(WorkHours.Text?.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out DeferredHrs) && DeferredHrs % 0.25 != 0)
+                    {
+                        WorkHours.Text = string.Empty;
+                        MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
+                        messageModel.LeaveHours = "0";
+                    }
                     MessagingCenter.Send(this, "abc", messageModel);
                 }
             };
 
             // TextChanged validates on every keystroke. Setting Text to empty inside this handler
-            // raises TextChanged again. TextChangeAlert is set before each such clear so that the
-            // nested call takes the else branch, resets the flag and skips validation.
+            // raises TextChanged again once this handler has returned, as Xamarin.Forms holds back
+            // a set of Text made while Text is being set. TextChangeAlert is set with each such
+            // clear so that the nested call takes the else branch, resets the flag and skips
+            // validation.
             WorkHours.TextChanged += (sender, e) =>
             {
                 // Read again on each keystroke for the same reason as in Unfocused.
@@ -447,6 +459,11 @@ namespace ESAnywhere.ViewCells
                                                             WorkHours.Text = string.Empty;
                                                             ESGlobalSettings.TextChangeAlert = true;
                                                             MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
+
+                                                            var messageModel = new MessagingCenterData();
+                                                            messageModel.Date = Date.Text;
+                                                            messageModel.LeaveHours = "0";
+                                                            MessagingCenter.Send(this, "abc", messageModel);
                                                         }
                                                         else
                                                         {
@@ -515,6 +532,11 @@ namespace ESAnywhere.ViewCells
                                     WorkHours.Text = string.Empty;
                                     ESGlobalSettings.TextChangeAlert = true;
                                     MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter valid hours..");
+
+                                    var messageModel = new MessagingCenterData();
+                                    messageModel.Date = Date.Text;
+                                    messageModel.LeaveHours = "0";
+                                    MessagingCenter.Send(this, "abc", messageModel);
                                     return;
                                 }
 

@@ -48,6 +48,15 @@ namespace ESAnywhere.Tests
                     && d > picker.MinimumDate && d <= picker.MaximumDate);
         }
 
+        /// <summary>
+        /// The entry gets and loses focus, as when the user taps it and then leaves it.
+        /// </summary>
+        static void Leave(Entry entry) => HeadlessHost.Run(() =>
+        {
+            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+        });
+
         static DateTime NextMonday => DateTime.Today.AddDays(8 - (int)DateTime.Today.DayOfWeek);
 
         [Fact]
@@ -137,6 +146,17 @@ namespace ESAnywhere.Tests
                 Type(Hours(1), text);
                 Assert.Equal("Message: " + alert, Last);
                 Assert.Equal("", Hours(1).Text);
+            }
+            // A rejected value, also one checked only when the field is left, takes back the day's hours.
+            foreach (var (text, leave) in new[] { ("1.3", false), (".", false), ("1.2", true) })
+            {
+                Type(Hours(2), "4");
+                Type(Hours(2), text);
+                if (leave)
+                    Leave(Hours(2));
+                Assert.Equal("", Hours(2).Text);
+                Click("APPLY");
+                Assert.Equal("Message: Leave hours data has not been entered", Last);
             }
             Type(Hours(1), "2.5");
             Type(Hours(2), "4");
