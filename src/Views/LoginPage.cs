@@ -187,7 +187,7 @@ namespace ESAnywhere.Views
             companyPicker.SelectedIndex = 0;
             companyPicker.SelectedIndexChanged += (sender, e) =>
             {
-                var name = model.companyDetails.Single(p => p.CompanyName.Contains(companies[companyPicker.SelectedIndex]));
+                var name = model.companyDetails.Single(p => p.CompanyName == companies[companyPicker.SelectedIndex]);
 
                 App.Locator.Login.CurrentComapnyID = name.CompanyID;
             };
@@ -273,7 +273,7 @@ namespace ESAnywhere.Views
                 button.Clicked += async (sender, e) =>
                 {
                     //get selected company id
-                    var comp = model.companyDetails.Single(p => p.CompanyName.Contains(companies[companyPicker.SelectedIndex]));
+                    var comp = model.companyDetails.Single(p => p.CompanyName == companies[companyPicker.SelectedIndex]);
                     App.Locator.Login.CurrentComapnyID = comp.CompanyID;
 
                     password.Unfocus();
@@ -418,8 +418,10 @@ namespace ESAnywhere.Views
                 model.RememberME("", "", "false", 0);
 
                 StringBuilder username1 = new StringBuilder(username);
-                username1[0] = username1.ToString().ToUpper()[0];
-                username1[username.IndexOf(' ') + 1] = username1.ToString().ToUpper()[username.IndexOf(' ') + 1];
+                if (username.Length > 0)
+                    username1[0] = username1.ToString().ToUpper()[0];
+                if (username.IndexOf(' ') + 1 < username.Length)
+                    username1[username.IndexOf(' ') + 1] = username1.ToString().ToUpper()[username.IndexOf(' ') + 1];
                 username = username1.ToString();
 
                 model.RememberUserName(username);
