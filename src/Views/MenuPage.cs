@@ -284,8 +284,11 @@ namespace ESAnywhere.Views
                         catch (Exception ex)
                         {
                              // Failures in the cancel branch are reported here and go no further,
-                             // so the outer handler never sees them.
+                             // so the outer handler never sees them. The loader is hidden and the
+                             // selection cleared, so the item can be tapped again.
                              Insights.Report(ex);
+                             loadingService.Hide();
+                             ((ListView)sender).SelectedItem = null;
                         }
 
 
@@ -295,8 +298,11 @@ namespace ESAnywhere.Views
                 catch (Exception ex)
                 {
                     // An exception from any menu action is reported and swallowed, so the async
-                    // event handler never rethrows into the UI thread.
+                    // event handler never rethrows into the UI thread. As in the cancel branch, the
+                    // loader is hidden and the selection cleared.
                     Insights.Report(ex);
+                    loadingService.Hide();
+                    ((ListView)sender).SelectedItem = null;
 
                 }
         };
@@ -309,7 +315,7 @@ namespace ESAnywhere.Views
                 // ItemSelected again.
                 App.Locator.Welcome.MenuList.SelectedItem = null;
 
-                MenuList = new ListView();
+                // The shown list is refreshed in place: a new list here would never be shown.
                 MenuList.ItemsSource = App.Locator.Welcome.GetMenuItems();
                 MenuList.ItemTemplate = new DataTemplate(typeof(MenuCell));
                 MenuList.RowHeight = 50;
