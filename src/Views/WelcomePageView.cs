@@ -162,9 +162,9 @@ namespace ESAnywhere.Views
             }
             else if (Device.OS == TargetPlatform.Android)
             {
-                // On Android, the calendar is disabled whenever CurrentDate is not before today,
-                // and its dates are then drawn in black.
-                if (_calendarView.CurrentDate < DateTime.Today)
+                // On Android, the calendar is disabled whenever CurrentDate is after today, and its
+                // dates are then drawn in black.
+                if (_calendarView.CurrentDate <= DateTime.Today)
                 {
                     _calendarView.DateForegroundColor = Color.White;
                 }
@@ -186,7 +186,7 @@ namespace ESAnywhere.Views
             };
             _relativeLayout.Children.Add(_calendarView,
                 Constraint.Constant(0), Constraint.Constant(0),
-                Constraint.RelativeToParent(p => { return (p.Width)/(p.Width)*X;}),
+                Constraint.RelativeToParent(p => { return X;}),
                 Constraint.RelativeToParent(p => { return p.Height * 2; })
             );
         
@@ -258,8 +258,8 @@ namespace ESAnywhere.Views
                         {
                             // IsDateSelected is cleared before the first await, so a second date
                             // tap during loading cannot start another timesheet load or push
-                            // another page. It is never reset here, so only one date selection per
-                            // page instance takes effect.
+                            // another page. It is set back only when the load fails, so otherwise
+                            // only one date selection per page instance takes effect.
                             if (IsDateSelected==true)
                             {
                                 IsDateSelected = false;
@@ -289,13 +289,15 @@ namespace ESAnywhere.Views
                 catch (Exception ex)
                 {
                     Insights.Report(ex);
+                    loadingService.Hide();
+                    IsDateSelected = true;
                 }
 
            };
 
 
-            // Subscribed per page instance with no matching Unsubscribe here, so each constructed
-            // welcome page keeps receiving "Logout".
+            // Subscribed per page instance with no matching Unsubscribe here; only the "Logout" of
+            // this page's own menu is taken, so an earlier welcome page does not act on it.
             MessagingCenter.Subscribe<MenuPage, bool>(this, "Logout", async (sender, arg) =>
             {
                 try
@@ -329,7 +331,7 @@ namespace ESAnywhere.Views
                     Insights.Report(ex);
                 }
 
-            });
+            }, menu);
 
             btn_Menu.Clicked += (sender, e) =>
             {
@@ -376,6 +378,9 @@ namespace ESAnywhere.Views
                 }
                 else  // Panel Hidde UI Bring back to normal
                 {                 
+                    // The left strip's tap added when the panel opened goes too, so the next
+                    // opening does not leave two taps that each flip PanelShowing.
+                    leftPageLayout.GestureRecognizers.Clear();
                     _calendarView.IsEnabled = true;
                     var bounds = main.Bounds;
                     var NewBounds = new Rectangle(0, 0, X *2, bounds.Height);
