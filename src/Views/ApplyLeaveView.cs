@@ -593,8 +593,8 @@ namespace ESAnywhere.Views
                         if (ESGlobalSettings.authentication.isIndie)
                         {
                             // Single throws if the picked name matches no balance or more than
-                            // one. That exception is caught below, and the button is unlocked
-                            // again.
+                            // one. That exception is caught below, where the user is told, and the
+                            // button is unlocked again.
                             LeaveId = leaveBal.Single(s => s.LeaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]);
                         }
                         else
@@ -677,8 +677,8 @@ namespace ESAnywhere.Views
                         else
                         {
                             LoaderSvc.Show("Loading Please Wait");
-                            // A null or empty reply leaves the page as it is, shows nothing, and
-                            // unlocks the button.
+                            // A null or empty reply, as a failed post gives, leaves the page as it
+                            // is, says the leave was not applied, and unlocks the button.
                             var message = await App.Locator.Leaves.PostLeaveRequest(leave); ;
                             if (message != null && message != "")
                             {
@@ -808,6 +808,11 @@ namespace ESAnywhere.Views
                                     await this.DisplayAlert("Leave request", message, "OK");
                                 }
                             }
+                            else
+                            {
+                                LoaderSvc.Hide();
+                                await this.DisplayAlert("Leave request", "Leave has not been applied,Please try again", "OK");
+                            }
                             // The loader is hidden on every path out of the send step, including
                             // the cases where a branch above has already hidden it.
                             LoaderSvc.Hide();
@@ -820,6 +825,8 @@ namespace ESAnywhere.Views
                 }
                 catch (Exception)
                 {
+                    LoaderSvc.Hide();
+                    await this.DisplayAlert("Leave request", "Leave has not been applied,Please try again", "OK");
                     App.Locator.Leaves.isTappable = true;
                 }
 
@@ -865,8 +872,8 @@ namespace ESAnywhere.Views
         /// </summary>
         async void toolbarLeaveRefreshClicked(System.Object sender, System.EventArgs e)
         {
-            // Only the first tap acts. The flag is not set back on any path, so this button works
-            // once per page instance.
+            // Only the first tap acts. The flag is set back only when the swap fails, so otherwise
+            // this button works once per page instance.
             if (IsTapToolbar)
             {
                 IsTapToolbar = false;
@@ -903,8 +910,10 @@ namespace ESAnywhere.Views
                 }
                 catch (Exception ex)
                 {
-                    // Failures are reported to Insights and not shown to the user.
+                    // Failures are reported to Insights and not shown to the user; the button
+                    // works again.
                     Xamarin.Insights.Report(ex);
+                    IsTapToolbar = true;
                 }
 
 
