@@ -454,9 +454,9 @@ namespace ESAnywhere.Views
             ications.Clicked += async (sender, e) =>
             {
 
-                // Blocks repeated taps while the async navigation runs. The flag is reset only by
-                // the code shown here, never back to true, so after one tap, or after an error,
-                // further taps do nothing.
+                // Blocks repeated taps while the async navigation runs. The flag is set back to
+                // true only after an error, so after one tap that leaves the page, further taps
+                // do nothing.
                 if (IsTapToolbar)
                 {
                     IsTapToolbar = false;
@@ -501,6 +501,7 @@ namespace ESAnywhere.Views
                     catch (Exception ex)
                     {
                         Insights.Report(ex, Insights.Severity.Warning);
+                        IsTapToolbar = true;
                     }
                 }
 
@@ -537,18 +538,23 @@ namespace ESAnywhere.Views
                 }
             };
 
+            // The end date's handler, also run by the start date's when the end date is already
+            // the new start date, as setting it then raises no DateSelected.
+            EventHandler<DateChangedEventArgs> endDateSelected = null;
             StartDateLabel.DateSelected += (object sender, DateChangedEventArgs e) =>
             {
                 // The isAlertDisplayed flags are shared globals. When a flag is set, this one
                 // event is skipped and the flag is cleared, so a date change made while an alert
                 // is up does not cascade.
-                if (!ESGlobalSettings.isAlertDisplayedStart)
+                if (!ESGlobalSettings.isAlertDisplayedStart && EndDatePicker.Date == StartDateLabel.Date)
+                    endDateSelected(EndDatePicker, e);
+                else if (!ESGlobalSettings.isAlertDisplayedStart)
                     EndDatePicker.Date = StartDateLabel.Date;
                 else
                     ESGlobalSettings.isAlertDisplayedStart = false;
             };
 
-            EndDatePicker.DateSelected += async (object sender, DateChangedEventArgs e) =>
+            EndDatePicker.DateSelected += endDateSelected = async (object sender, DateChangedEventArgs e) =>
             {
 
                 if (!ESGlobalSettings.isAlertDisplayedEnd)
@@ -638,8 +644,8 @@ namespace ESAnywhere.Views
 
                                     postData.PartialLeaveList = requestDetails;
                                     // Single throws if no leave matches the selected text, or if
-                                    // more than one does; the catch below then re-enables the
-                                    // button without telling the user.
+                                    // more than one does; the catch below then tells the user and
+                                    // re-enables the button.
                                     postData.leaveID = App.Locator.Leaves.leaves.Single(s => s.leaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]).LeaveID;
                                     // AdvanceLeave is a fixed code, 3, for partial-leave requests.
                                     postData.AdvanceLeave = 3;
@@ -686,6 +692,7 @@ namespace ESAnywhere.Views
                     }
                     catch (Exception)
                     {
+                        await DisplayAlert("Message", "Leave has not been applied,Please try again", "OK");
                         App.Locator.Leaves.isclickable = true;
                     }
 
@@ -707,9 +714,10 @@ namespace ESAnywhere.Views
                           if (args.LeaveHours == string.Empty)
                               args.LeaveHours = "0";
                           // Commas become dots so "2,5" and "2.5" both give 2.5. AllowDecimalPoint
-                          // rejects signs and spaces, so "-1" throws FormatException inside this
-                          // handler.
-                          ESGlobalSettings.PartialLeaveList[i].LeaveHours = double.Parse(args.LeaveHours.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                          // rejects signs and spaces, so "-1" is stored as 0 hours, as an empty
+                          // entry is.
+                          double.TryParse(args.LeaveHours.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double hours);
+                          ESGlobalSettings.PartialLeaveList[i].LeaveHours = hours;
                           return;
                       }
                   }
@@ -793,6 +801,7 @@ namespace ESAnywhere.Views
                 catch (Exception ex)
                 {
                     Insights.Report(ex, Insights.Severity.Warning);
+                    IsTapToolbar = true;
                 }
             }
         }
