@@ -63,6 +63,11 @@ namespace ESAnywhere.Tests
         public void ApplyLeaveSendsTheRequestAndTheBalanceDrops()
         {
             LogIn("alice", "alice123");
+            // A balance call the server fails leaves the menu item ready for another tap.
+            StartServer(seed => seed.Replace("\"Balance\": 4 }", "\"Balance\": 4 }, null"));
+            Menu("Apply leave");
+            Assert.IsType<WelcomePageView>(Page);
+            StartServer();
             Menu("Apply leave");
 
             Assert.IsType<ApplyLeaveView>(Page);
@@ -93,6 +98,15 @@ namespace ESAnywhere.Tests
             Assert.IsType<WelcomePageView>(Page);
             Menu("Apply leave");
             Assert.Equal(9.5.ToString(), Balance("Earned Leave"));
+
+            // A leave type listed twice cannot be told apart, and the user is told so.
+            StartServer(seed => seed.Replace("\"Balance\": 4 }", "\"Balance\": 4 }, { \"Type\": \"Sick Leave\", \"Id\": 9, \"Balance\": 1 }"));
+            Back();
+            Menu("Apply leave");
+            Pick("Select Leave Type", "Sick Leave");
+            Type(Find<Editor>(), "Fever");
+            Click("APPLY");
+            Assert.Equal("Leave request: Leave has not been applied,Please try again", Last);
         }
 
         [Fact]
@@ -139,6 +153,11 @@ namespace ESAnywhere.Tests
             var rows = Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text)));
             Assert.Equal(new[] { "2/0/{0:yyyy-MM-dd}/Sunday", "0/8/{1:yyyy-MM-dd}/Monday", "0/8/{2:yyyy-MM-dd}/Tuesday" }
                 .Select(r => string.Format(r, NextMonday.AddDays(-1), NextMonday, NextMonday.AddDays(1))), rows);
+            // A start date moved onto the end date loads that one day.
+            HeadlessHost.Run(() => Find<DatePicker>().Date = NextMonday.AddDays(1));
+            Assert.Equal(new[] { string.Format("0/8/{0:yyyy-MM-dd}/Tuesday", NextMonday.AddDays(1)) },
+                Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text))));
+            Dates(NextMonday.AddDays(-1), NextMonday.AddDays(1));
             Entry Hours(int row) => HeadlessHost.Main.Invoke(() => Rows(c => c)[row].View.Descendants().OfType<Entry>().First());
             foreach (var (text, alert) in new[] { ("9", "Please enter hours less than or equal to Work Hours"), ("1.3", "Please enter data in multiples of 0.25."),
                 ("1.125", "Upto 2 Decimal values allowed."), ("x", "Please enter valid hours..") })

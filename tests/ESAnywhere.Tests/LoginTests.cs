@@ -19,6 +19,7 @@ namespace ESAnywhere.Tests
             LogIn("alice", "alice123");
 
             Assert.IsType<WelcomePageView>(Page);
+            Assert.True(Find<CalendarView>().IsEnabled);
             Assert.Contains("Alice Mathew", Shown);
             Assert.True(File.Exists(Path.Combine(HeadlessHost.DataFolder, "1001.png")));
             Assert.IsType<StreamImageSource>(Find<CircleImage>().Source);
@@ -54,6 +55,8 @@ namespace ESAnywhere.Tests
         [Fact]
         public void WithoutRememberMeTheNextStartShowsTheLoginPageWithTheUserName()
         {
+            // A company whose name holds Beta Works' does not stop picking Beta Works.
+            StartServer(seed => seed.Replace("\"CompanyB\" }", "\"CompanyB\" }, { \"CompanyID\": 3, \"CompanyName\": \"Beta Works Pune\", \"PhotoFolder\": \"CompanyC\" }"));
             LogIn("bob", "bob123", "Beta Works", remember: false);
             Assert.IsType<WelcomePageView>(Page);
 
