@@ -72,7 +72,7 @@ namespace ESAnywhere.Views
 				};
 			
 			// Cleared on the first tap, so only one toolbar tap reaches the connectivity checks
-			// and the page swap.
+			// and the page swap; set again if they fail.
 			menuItem.Clicked += async (sender, e) => {
 				if(IsTapToolbar)
 				{
@@ -108,8 +108,9 @@ namespace ESAnywhere.Views
 						IsTapToolbar = false;
 					} catch(Exception ex) {
 						// Exceptions from the checks or navigation are reported to Insights and
-						// not rethrown.
+						// not rethrown; the icon works again.
 						Insights.Report (ex);
+						IsTapToolbar = true;
 					}
 				}
 			};
