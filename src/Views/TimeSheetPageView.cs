@@ -246,8 +246,8 @@ namespace ESAnywhere.Views
                         await Navigation.PopToRootAsync ();
                     } else {
                         TaskExpansionLayout.Children.Clear ();
-                        // The button stays disabled after a load. It is enabled again only by the
-                        // customer button handler.
+                        // The button stays disabled after a load. It is enabled again by the
+                        // customer button handler, or by the catch below when the load fails.
                         FavoritesBtn.IsEnabled = false;
                         ActivityExpansionLayout.Children.Clear ();
                         ActivityExpansionLayout.IsVisible = false;
@@ -269,13 +269,14 @@ namespace ESAnywhere.Views
                             await DisplayAlert ("ES Anywhere", "No Recent Tasks", "OK");
                             
                         }
-                        // Hide runs only on the path that loaded data. If an exception is thrown
-                        // after Show, it skips this line, because the catch only reports the
-                        // error.
+                        // Hide runs here on the path that loaded data. If an exception is thrown
+                        // after Show, the catch hides the indicator instead.
                         loadingService.Hide ();
                     }
                 } catch (Exception connectivityException) {
                     Xamarin.Insights.Report (connectivityException);
+                    loadingService.Hide ();
+                    FavoritesBtn.IsEnabled = true;
                 }
             };
             // Customer picker: after the network checks, hide the recent tasks and push the
@@ -309,8 +310,8 @@ namespace ESAnywhere.Views
                         NavigationPage.SetHasBackButton (customerPage, true);
                         await App.Locator.TimeSheet.Navigation.PushAsync (customerPage);
 
-                        // The button is enabled again only after the pushed page returns from
-                        // PushAsync.
+                        // The button is enabled again after the pushed page returns from
+                        // PushAsync, or by the catch below when the load fails.
                         CustNameBtn.IsEnabled = true;
                     }
                     // This Hide runs on the failure paths too, even though Show was never called
@@ -318,6 +319,8 @@ namespace ESAnywhere.Views
                     loadingService.Hide ();
                 } catch (Exception connectivityException) {
                     Xamarin.Insights.Report (connectivityException);
+                    loadingService.Hide ();
+                    CustNameBtn.IsEnabled = true;
                 }
             };
 

@@ -64,6 +64,20 @@ namespace ESAnywhere.Tests
             get { lock (HeadlessHost.Alerts) return HeadlessHost.Alerts.ToArray(); }
         }
 
+        /// <summary>
+        /// Whether the loading indicator is left shown after the action: the host prints each
+        /// show ("LOADING ...") and hide ("LOADED").
+        /// </summary>
+        protected static bool LoadingLeftShown(Action action)
+        {
+            var printed = new StringWriter();
+            var output = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try { action(); }
+            finally { Console.SetOut(output); }
+            return printed.ToString().Split('\n').LastOrDefault(l => l.StartsWith("LOADING") || l.StartsWith("LOADED"))?.StartsWith("LOADING") == true;
+        }
+
         protected static T Find<T>(Func<T, bool> match = null) where T : Element
         {
             return HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<T>().First(e => match == null || match(e)));

@@ -96,6 +96,12 @@ namespace ESAnywhere.Tests
         static void TapZoom(int row) =>
             Tap(HeadlessHost.Main.Invoke(() => Page.Descendants().OfType<Image>().Where(i => (i.Source as FileImageSource)?.File == "Zoom.png").ElementAt(row)));
 
+        /// <summary>
+        /// A seed whose customers' freeze months the server cannot read, so it fails to answer
+        /// the customer list and the recent tasks.
+        /// </summary>
+        static string FreezeUnreadable(string seed) => seed.Replace("\"FrozenMonths\": []", "\"FrozenMonths\": null");
+
         static void ExpectAlert(string alert, Action action)
         {
             int before = Alerts.Length;
@@ -166,6 +172,10 @@ namespace ESAnywhere.Tests
         public void CustomerListShowsTheFreezeAndOpensActivitiesProjectsAndTasks()
         {
             OpenDay(Today);
+            StartServer(FreezeUnreadable);
+            Assert.False(LoadingLeftShown(() => Click("Select Customer")));
+            Assert.True(Find<Button>(b => b.Text == "Select Customer").IsEnabled);
+            StartServer();
             Click("Select Customer");
             var list = Find<ListView>();
             var rows = Rows(c => c);
@@ -205,6 +215,11 @@ namespace ESAnywhere.Tests
             Back();
             Toolbar("Dashboard.png");
             OpenDay(Today, logIn: false);
+            var recent = "Recent tasks as of: " + Today.ToString("dd-MM-yyyy");
+            StartServer(FreezeUnreadable);
+            Assert.False(LoadingLeftShown(() => Click(recent)));
+            Assert.True(Find<Button>(b => b.Text == recent).IsEnabled);
+            StartServer();
             ExpectAlert("ES Anywhere: Timesheet for the selected customer is freezed for the month.", () => RecentTask(Today, "Audit report"));
             Assert.IsType<TimeSheetPageView>(Page);
 
