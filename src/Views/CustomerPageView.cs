@@ -75,7 +75,7 @@ namespace ESAnywhere.Views
 
 					var LVElement = (CustomerItem)e.Item;
 					// Disabling the list blocks more taps while loading. Only the frozen branch
-					// turns it back on, because the other branch leaves the page.
+					// and a failure turn it back on, because the other branch leaves the page.
 					customerListView.IsEnabled = false;					
 					LVElement.radioDisabled = "SelectionButton.png";
 
@@ -120,6 +120,8 @@ namespace ESAnywhere.Views
 				catch (Exception ex) 
 				{
 					Insights.Report (ex);
+					customerListView.IsEnabled = true;
+					loadingService.Hide();
 				}
 			};
 
