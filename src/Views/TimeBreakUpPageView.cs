@@ -814,6 +814,7 @@ namespace ESAnywhere.Views
 											await Navigation.PopAsync ();
 
 										} else {
+											loadingService.Hide();
 											await DisplayAlert ("Message", "Sorry, Timesheet submit failed!", "OK");
 										}
 
@@ -855,6 +856,7 @@ namespace ESAnywhere.Views
 							  	await Navigation.PopAsync ();
 
 							} else {
+								loadingService.Hide();
 								await DisplayAlert ("Message", "Sorry, Timesheet submit failed!", "OK");
 							}
 						}

@@ -21,6 +21,7 @@ namespace ESAnywhere.Tests
     {
         const string Recalled = "Recall: Your timesheet has been recalled,you can edit and resubmit for approval";
         const string Freezed = "Message: Sorry,timesheet is freezed";
+        const string SubmitFailed = "Message: Sorry, Timesheet submit failed!";
 
         /// <summary>
         /// A day of a Sunday-Saturday week: week 0 holds today; dayOfWeek 0 is Sunday.
@@ -219,6 +220,11 @@ namespace ESAnywhere.Tests
             Tap(Label("Expand All"));
             EditFirstEntry();
             Assert.Equal(Freezed, Alerts.Last());
+
+            // Submit is disabled on a pending week; this is what its tap runs when the week was
+            // submitted after the page opened.
+            Assert.False(LoadingLeftShown(() => HeadlessHost.Run(() => Fab("Submit.png").Command.Execute(null))));
+            Assert.Equal(SubmitFailed, Alerts.Last());
         }
 
         [Fact]
@@ -255,6 +261,16 @@ namespace ESAnywhere.Tests
             Assert.IsType<TimeSheetPageView>(Page);
             Tap(StripDay(Day(-3, 1)));
             Assert.Equal(new[] { false, true, true }, Fabs());
+
+            // The restarted server holds the seed's pending week, as if resubmitted after the
+            // page opened, so it refuses the resubmit.
+            Press("Recall.png");
+            Tap(StripDay(Day(-3, 1)));
+            StartServer();
+            Press("Submit.png");
+            Type(Find<Editor>(), "Hours corrected");
+            Assert.False(LoadingLeftShown(() => Click("DONE")));
+            Assert.Equal(SubmitFailed, Alerts.Last());
         }
 
         [Fact]
