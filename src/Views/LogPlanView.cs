@@ -180,13 +180,12 @@ namespace ESAnywhere.Views
                         ExtendedEditor e = sender1 as ExtendedEditor;
                         string value = e.Text;
 
-                        // Setting Text raises TextChanged again. Each pass removes one trailing
-                        // character, so the text shrinks until it is at most 100 characters, with
-                        // an alert on each pass.
+                        // Text over 100 characters is cut back to 100 at once, with one alert.
+                        // Setting Text raises TextChanged again, which then passes the check.
                         if (value.Length > 100)
                         {
                             //invalidate change
-                            value = value.Remove(value.Length - 1);
+                            value = value.Remove(100);
                             e.Text = value;
                             App.Locator.Leaves.dialogs.AlertAsync("Please enter character less than 100", "Message", "OK");
                         }

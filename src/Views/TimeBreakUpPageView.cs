@@ -832,12 +832,11 @@ namespace ESAnywhere.Views
 
 								var entry1 = sender as ExtendedEditor;
 								var val = entry1.Text;
-								// This editor trims only the last character when the length goes
-								// over 100. A paste that jumps well past the limit is reduced one
-								// character per TextChanged event, because each Text assignment
-								// triggers the event again.
+								// Text over 100 characters is cut back to 100 at once, so a paste
+								// well past the limit gives one alert. The Text assignment triggers
+								// the event again, which then passes the check.
 								if (val.Length > 100) {
-									val = val.Remove (val.Length - 1);
+									val = val.Remove (100);
 									entry1.Text = val;
 									DisplayAlert("Message","Please enter character less than 100","OK");
 								}

@@ -255,6 +255,9 @@ namespace ESAnywhere.Tests
             Click("DONE");
             Assert.Equal("Message: Please enter the reason for re-submitting the time sheet.", Alerts.Last());
             Assert.IsType<TimeBreakUpPageView>(Page);
+            int before = Alerts.Length;
+            Type(Find<Editor>(), new string('a', 150));
+            Assert.Equal(new[] { "Message: Please enter character less than 100" }, Alerts.Skip(before));
 
             Type(Find<Editor>(), "Hours corrected");
             Click("DONE");

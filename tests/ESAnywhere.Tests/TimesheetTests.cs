@@ -306,6 +306,7 @@ namespace ESAnywhere.Tests
             Assert.Equal("Pull requests", popup.Text);
             Assert.Empty(HeadlessHost.Main.Invoke(() => Page.ToolbarItems.ToList()));
             ExpectAlert("Message: Please enter character less than 100", () => Type(popup, new string('a', 101)));
+            ExpectAlert("Message: Please enter character less than 100", () => Type(popup, new string('a', 150)));
             Click("DONE");
             Assert.Equal(new string('a', 100), Comments()[1].Text);
             Assert.Single(HeadlessHost.Main.Invoke(() => Page.ToolbarItems.ToList()));
