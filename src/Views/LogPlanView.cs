@@ -879,6 +879,17 @@ namespace ESAnywhere.Views
 			isCurrentPage = false;
 			GC.Collect();
         }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // A page taken off the navigation stack is left for good, so it stops receiving the
+            // comment messages of the cells of pages opened after it.
+            if (Parent == null)
+            {
+                MessagingCenter.Unsubscribe<PlanningViewCell, string[]>(this, "Comments");
+            }
+        }
     }
 
 }

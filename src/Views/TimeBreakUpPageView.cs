@@ -959,6 +959,17 @@ namespace ESAnywhere.Views
 
 		}
 
+		protected override void OnParentSet ()
+		{
+			base.OnParentSet ();
+			// A page taken off the navigation stack is left for good, so it stops receiving the
+			// messages meant for the pages shown after it.
+			if (Parent == null) {
+				MessagingCenter.Unsubscribe<Application, GeneralAlert> (this, "ShowAlert");
+				MessagingCenter.Unsubscribe<ViewCells.TimeBreakUpTaskCell, ResultDetails> (this, "Edit");
+			}
+		}
+
 
 	}
 

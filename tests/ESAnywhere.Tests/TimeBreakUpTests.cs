@@ -177,10 +177,14 @@ namespace ESAnywhere.Tests
         {
             LogIn("bob", "bob123", "Beta Works");
             ShowWeek(-4);
+            var left = Page;
+            Back();
+            Tap(StripDay(Day(-4, 1)));
             Tap(Label("Expand All"));
             EditFirstEntry();
 
             Assert.Contains("Approver Comments : Hours missing on Friday", Seen());
+            Assert.DoesNotContain(HeadlessHost.Main.Invoke(() => left.Descendants().OfType<Label>().Select(l => l.Text).ToList()), t => t?.StartsWith("EDIT") == true);
         }
 
         [Fact]
