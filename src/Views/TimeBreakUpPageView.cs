@@ -462,8 +462,8 @@ namespace ESAnywhere.Views
 					};
 				}, null);
 
-			// IsTapToolbar is never set back to true, so the dashboard item navigates at most once
-			// for each page instance, even if the navigation fails.
+			// IsTapToolbar is set back to true only when the navigation throws, so the dashboard
+			// item navigates at most once for each page instance.
 			ToolbarItems [0].Clicked += async delegate(object sender, EventArgs e) {
 
 				if (IsTapToolbar) {
@@ -482,6 +482,7 @@ namespace ESAnywhere.Views
 					}
 					catch (Exception ex) {
 						Insights.Report (ex);
+						IsTapToolbar = true;
 					}
 				}
 			};

@@ -470,8 +470,8 @@ namespace ESAnywhere.Views
             rightArrow.GestureRecognizers.Add (tapGestureRecognizer3);
 
             Dash_toolbaritem.Clicked += async (object sender, System.EventArgs e) => {
-                // This acts as a one-shot latch. Both the success path and the failure path leave
-                // it false, so a later tap on this page instance does nothing.
+                // This acts as a one-shot latch. The success path leaves it false, so a later tap
+                // on this page instance does nothing; a navigation that throws sets it back.
                 if (IsTapToolbar) {
                     IsTapToolbar = false;
                     try {
@@ -500,6 +500,7 @@ namespace ESAnywhere.Views
 
                     } catch (Exception connectivityException) {
                         Xamarin.Insights.Report (connectivityException);
+                        IsTapToolbar = true;
                     }
                 }
             };
