@@ -205,10 +205,10 @@ namespace ESAnywhere.Views
 			MessagingCenter.Subscribe<ViewCells.TimeBreakUpTaskCell, ResultDetails>(this, "Edit", (sender, arg) => 
 				{
 					int btn_status = App.Locator.TimeBreakUp.GetButtonStatus();
-					// Button statuses 5 and 2 stop the edit popup from opening. In AddButtons
+					// Button statuses 5, 2 and 6 stop the edit popup from opening. In AddButtons
 					// these are also the states where Submit is disabled, so entries can only be
 					// edited while the sheet can still be submitted or resubmitted.
-					if (btn_status == 5 || btn_status == 2) {
+					if (btn_status == 5 || btn_status == 2 || btn_status == 6) {
 						return;
 					}
 					Label app_cmts = new Label { Text ="Approver Comments : "+arg.ApproverComments, TextColor = fabColor, FontSize = 12, VerticalTextAlignment = TextAlignment.Start, HorizontalTextAlignment = TextAlignment.Start };
@@ -325,9 +325,8 @@ namespace ESAnywhere.Views
 									weekdata = result1;
 									if (weekdata != null && weekdata.Count > 0) {
 										expandLayout.Children.Clear ();
-										// Stores the list the page was built with (weekList), not
-										// the freshly fetched result1.
-										ESGlobalSettings.WeekList = weekList;
+										// Stores the freshly fetched list.
+										ESGlobalSettings.WeekList = weekdata;
 										ExpandLayout.IsVisible = true;
 
 										for (int i = 0; i < weekdata.Count; i++) {
@@ -412,7 +411,7 @@ namespace ESAnywhere.Views
 								if (weekdata != null && weekdata.Count > 0) {
 
 									expandLayout.Children.Clear ();
-									ESGlobalSettings.WeekList = weekList;
+									ESGlobalSettings.WeekList = weekdata;
 									ExpandLayout.IsVisible = true;
 									for (int i = 0; i < weekdata.Count; i++) {
 										expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
@@ -584,9 +583,9 @@ namespace ESAnywhere.Views
 			clear.GestureRecognizers.Add (tapForPopUp);
 
 			tapForPopUp.Tapped += delegate {
-				// user_comments exists only after the resubmit popup has been built, so it is
-				// checked only for status 3 with the comment popup (layID 2).
-				if(App.Locator.TimeBreakUp.GetButtonStatus()==3 && layID==2){
+				// user_comments exists only after the resubmit popup has been built, which is the
+				// only popup with layID 2.
+				if(layID==2){
 					user_comments.Unfocus();
 					user_comments.TriggerFocus = false;
 				}
