@@ -242,9 +242,8 @@ namespace ESAnywhere.ViewCells
 				var str = ext.Text;
 				if(str.Length>100)
 				{
-					// Only the last character is removed. Pasting text that goes well past 100
-					// characters causes repeated trims, and each trim shows an alert.
-					str=str.Remove (str.Length-1);
+					// Text over 100 characters is cut back to 100 at once, with one alert.
+					str=str.Remove (100);
 					ext.Text = str;
 					App.Locator.Leaves.dialogs.AlertAsync("Please enter character less than 100", "Message", "OK");
 				}

@@ -311,7 +311,7 @@ namespace ESAnywhere.Tests
             Assert.Equal(new string('a', 100), Comments()[1].Text);
             Assert.Single(HeadlessHost.Main.Invoke(() => Page.ToolbarItems.ToList()));
 
-            ExpectAlert("Message: Please enter character less than 100", () => Type(Comments()[3], new string('b', 101)));
+            ExpectAlert("Message: Please enter character less than 100", () => Type(Comments()[3], new string('b', 150)));
             Assert.Equal(100, Comments()[3].Text.Length);
         }
 
