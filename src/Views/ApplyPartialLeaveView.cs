@@ -574,6 +574,15 @@ namespace ESAnywhere.Views
                     // ConvertDateTime turns both dates into the string the leave service expects;
                     // any reload replaces earlier leave hours entered per day.
                     leaveList = await App.Locator.Leaves.GetPartialLeave(App.Locator.Login.ConvertDateTime(StartDateLabel.Date), App.Locator.Login.ConvertDateTime(EndDatePicker.Date));
+                    // A failed load gives null: the days shown can't be applied for the new dates.
+                    if (leaveList == null)
+                    {
+                        EdReason.IsEnabled = false;
+                        applyLeave.IsEnabled = false;
+                        loadingService.Hide();
+                        await DisplayAlert("Message", "Sorry, no Internet connectivity detected. Please reconnect and try again", "OK");
+                        return;
+                    }
                     // Clears the selection before swapping the source so no stale row stays
                     // highlighted.
                     DirectionsList.SelectedItem = null;

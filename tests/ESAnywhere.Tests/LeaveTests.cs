@@ -157,6 +157,12 @@ namespace ESAnywhere.Tests
             HeadlessHost.Run(() => Find<DatePicker>().Date = NextMonday.AddDays(1));
             Assert.Equal(new[] { string.Format("0/8/{0:yyyy-MM-dd}/Tuesday", NextMonday.AddDays(1)) },
                 Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text))));
+            // Days that can't be loaded say so, and the days shown can't be applied for.
+            StopServer();
+            Assert.False(LoadingLeftShown(() => Dates(NextMonday, NextMonday)));
+            Assert.Equal("Message: Sorry, no Internet connectivity detected. Please reconnect and try again", Last);
+            Assert.False(Find<Button>(b => b.Text == "APPLY").IsEnabled);
+            StartServer();
             Dates(NextMonday.AddDays(-1), NextMonday.AddDays(1));
             Entry Hours(int row) => HeadlessHost.Main.Invoke(() => Rows(c => c)[row].View.Descendants().OfType<Entry>().First());
             foreach (var (text, alert) in new[] { ("9", "Please enter hours less than or equal to Work Hours"), ("1.3", "Please enter data in multiples of 0.25."),
