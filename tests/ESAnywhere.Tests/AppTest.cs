@@ -6,6 +6,7 @@ using ESAnywhere.Host;
 using ESAnywhere.Models;
 using Microsoft.AspNetCore.Builder;
 using Xamarin.Forms;
+using Xunit;
 
 namespace ESAnywhere.Tests
 {
@@ -62,6 +63,16 @@ namespace ESAnywhere.Tests
         protected static string[] Alerts
         {
             get { lock (HeadlessHost.Alerts) return HeadlessHost.Alerts.ToArray(); }
+        }
+
+        /// <summary>
+        /// Runs the action and checks that it shows this one alert and no other.
+        /// </summary>
+        protected static void ExpectAlert(string alert, Action action)
+        {
+            int before = Alerts.Length;
+            action();
+            Assert.Equal(new[] { alert }, Alerts.Skip(before));
         }
 
         /// <summary>

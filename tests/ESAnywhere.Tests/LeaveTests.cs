@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ESAnywhere.Host;
 using ESAnywhere.Views;
@@ -150,13 +151,12 @@ namespace ESAnywhere.Tests
             Assert.Equal("Message: Leave hours data has not been entered", Last);
 
             // A row's labels: holiday flag, work hours, date, day.
-            var rows = Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text)));
+            List<string> RowLabels() => Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text)));
             Assert.Equal(new[] { "2/0/{0:yyyy-MM-dd}/Sunday", "0/8/{1:yyyy-MM-dd}/Monday", "0/8/{2:yyyy-MM-dd}/Tuesday" }
-                .Select(r => string.Format(r, NextMonday.AddDays(-1), NextMonday, NextMonday.AddDays(1))), rows);
+                .Select(r => string.Format(r, NextMonday.AddDays(-1), NextMonday, NextMonday.AddDays(1))), RowLabels());
             // A start date moved onto the end date loads that one day.
             HeadlessHost.Run(() => Find<DatePicker>().Date = NextMonday.AddDays(1));
-            Assert.Equal(new[] { string.Format("0/8/{0:yyyy-MM-dd}/Tuesday", NextMonday.AddDays(1)) },
-                Rows(c => string.Join("/", c.View.Descendants().OfType<Label>().Select(l => l.Text))));
+            Assert.Equal(new[] { string.Format("0/8/{0:yyyy-MM-dd}/Tuesday", NextMonday.AddDays(1)) }, RowLabels());
             // Days that can't be loaded say so, and the days shown can't be applied for.
             StopServer();
             Assert.False(LoadingLeftShown(() => Dates(NextMonday, NextMonday)));

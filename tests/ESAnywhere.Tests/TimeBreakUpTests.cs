@@ -259,9 +259,7 @@ namespace ESAnywhere.Tests
             Click("DONE");
             Assert.Equal("Message: Please enter the reason for re-submitting the time sheet.", Alerts.Last());
             Assert.IsType<TimeBreakUpPageView>(Page);
-            int before = Alerts.Length;
-            Type(Find<Editor>(), new string('a', 150));
-            Assert.Equal(new[] { "Message: Please enter character less than 100" }, Alerts.Skip(before));
+            ExpectAlert("Message: Please enter character less than 100", () => Type(Find<Editor>(), new string('a', 150)));
 
             Type(Find<Editor>(), "Hours corrected");
             Click("DONE");

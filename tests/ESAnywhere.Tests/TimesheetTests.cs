@@ -102,13 +102,6 @@ namespace ESAnywhere.Tests
         /// </summary>
         static string FreezeUnreadable(string seed) => seed.Replace("\"FrozenMonths\": []", "\"FrozenMonths\": null");
 
-        static void ExpectAlert(string alert, Action action)
-        {
-            int before = Alerts.Length;
-            action();
-            Assert.Equal(new[] { alert }, Alerts.Skip(before));
-        }
-
         [Fact]
         public void MenuButtonSlidesTheMenuInBesideTheCalendarAndOutAgain()
         {
