@@ -34,9 +34,7 @@ namespace ESAnywhere.Views
 			// The shared customer model is given this page's navigation stack.
 			App.Locator.CustomerModel.Navigation = this.Navigation;
 
-			Label toolLabel = new Label ();
 			var properties = new DeviceSpecificProperties (device.Display);
-			var x = properties.OriginX;
 			var y = properties.OriginY;
 			Title = "CUSTOMERS";
 			var customerListView = new ListView ();
@@ -73,23 +71,22 @@ namespace ESAnywhere.Views
                         return;
                     }
 
-					var LVElement = (CustomerItem)e.Item;
+					var customer = (CustomerItem)e.Item;
 					// Disabling the list blocks more taps while loading. Only the frozen branch
 					// and a failure turn it back on, because the other branch leaves the page.
 					customerListView.IsEnabled = false;					
-					LVElement.radioDisabled = "SelectionButton.png";
+					customer.radioDisabled = "SelectionButton.png";
 
 					// Only the exact value "Yes" counts as frozen.
-					if (LVElement.freezedcustomer != "Yes")
+					if (customer.freezedcustomer != "Yes")
 					{
 						loadingService.Show("Loading Please Wait");
 										
 						// The customer is looked up again by iIndex, which must match the item's
 						// position in customerList.
-						var acvitiyList = await App.Locator.TimeSheet.GetActivityFinalList(customerList[LVElement.iIndex].customerID,resourceID,ESGlobalSettings.SelectedDate);
-						ESGlobalSettings.ActivityList = acvitiyList;
-						ESGlobalSettings.CustomerName = customerList[LVElement.iIndex].customerName;
-						ESGlobalSettings.CustomerID = customerList[LVElement.iIndex].customerID;
+						ESGlobalSettings.ActivityList = await App.Locator.TimeSheet.GetActivityFinalList(customerList[customer.iIndex].customerID,resourceID,ESGlobalSettings.SelectedDate);
+						ESGlobalSettings.CustomerName = customerList[customer.iIndex].customerName;
+						ESGlobalSettings.CustomerID = customerList[customer.iIndex].customerID;
 						//Get TimeSheetPanel List here
 						var timeSheetPanelList = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
 						// Results are kept in ESGlobalSettings so they outlive this page.
@@ -102,7 +99,7 @@ namespace ESAnywhere.Views
 						var dateList = GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.ToString());
 						var monthName = App.Locator.TimeSheet.MonthName(ESGlobalSettings.SelectedDate.ToString());
 
-						customerList[LVElement.iIndex].radioDisabled = "SelectionButton.png";
+						customerList[customer.iIndex].radioDisabled = "SelectionButton.png";
 						var timeSheetPageView = new TimeSheetPageView(Resolver.Resolve<IDevice>(),dateList, monthName);
 						await Navigation.PushAsync(timeSheetPageView);
 						// The loading overlay stays up until the push finishes.
