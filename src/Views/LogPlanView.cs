@@ -30,7 +30,7 @@ namespace ESAnywhere.Views
         private Label taskName;
         private double X;                                         //Width
         private double Y;                                         //Height
-        private Grid GrdWeek1;
+        private Grid GrdWeek;
         private List<PlanningViewCell> weekCells = new List<PlanningViewCell>();
         private IList<PlanningItem> weeklist = new List<PlanningItem>();
         private CultureInfo ci = new CultureInfo("en-US");
@@ -135,7 +135,7 @@ namespace ESAnywhere.Views
                     // The Save item is removed while the pop-up is open, so saving cannot start
                     // mid-edit. WeekCellsEnabled puts it back when DONE is pressed.
                     ToolbarItems.Clear();
-                    if (arg[1].ToString() == "True")
+                    if (arg[1] == "True")
                     {
                         editor.IsEnabled = false;
                         editor.Enable = false;
@@ -148,7 +148,7 @@ namespace ESAnywhere.Views
                         editor.TriggerFocus = true;
                         editor.Focus();
                     }
-                    btn.Clicked += (sender1, e) =>
+                    btn.Clicked += (s, ea) =>
                     {
                         // The hours are read before the comment is written back and are then
                         // re-applied. This keeps the typed hours in the cell after the comment
@@ -165,7 +165,7 @@ namespace ESAnywhere.Views
                     // Once the page has disappeared, any property change on the editor drops its
                     // focus. This stops the keyboard from reopening on a page that is no longer
                     // shown.
-                    editor.PropertyChanged += (sender1, e) =>
+                    editor.PropertyChanged += (s, ea) =>
                     {
 						if (!isCurrentPage)
 						{
@@ -174,11 +174,11 @@ namespace ESAnywhere.Views
 						}
                     };
 
-                    editor.TextChanged += (sender1, e1) =>
+                    editor.TextChanged += (s, ea) =>
                     {
                         //Prevent more than 100 characters
-                        ExtendedEditor e = sender1 as ExtendedEditor;
-                        string value = e.Text;
+                        ExtendedEditor changedEditor = s as ExtendedEditor;
+                        string value = changedEditor.Text;
 
                         // Text over 100 characters is cut back to 100 at once, with one alert.
                         // Setting Text raises TextChanged again, which then passes the check.
@@ -186,7 +186,7 @@ namespace ESAnywhere.Views
                         {
                             //invalidate change
                             value = value.Remove(100);
-                            e.Text = value;
+                            changedEditor.Text = value;
                             App.Locator.Leaves.dialogs.AlertAsync("Please enter character less than 100", "Message", "OK");
                         }
                     };
@@ -280,12 +280,10 @@ namespace ESAnywhere.Views
                                                         // with the loader hidden.
                                                         if (Result_SaveTimePlanningFinalList)
                                                         {
-                                                            IList<Favorite> FavoriteList = await App.Locator.CustomerModel.GetFavoriteTaskList(ESGlobalSettings.authentication.ResourceID,
+                                                            ESGlobalSettings.FavTaskList = await App.Locator.CustomerModel.GetFavoriteTaskList(ESGlobalSettings.authentication.ResourceID,
                                                                 ESGlobalSettings.SelectedDate);
-                                                            ESGlobalSettings.FavTaskList = FavoriteList;
 
-                                                            IList<TimeSheetTotalCalcResultDetails> TimeSheetTotalCalcResultDetails = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today, ESGlobalSettings.authentication.ResourceID);
-                                                            ESGlobalSettings.TimeSheetPanel = TimeSheetTotalCalcResultDetails;
+                                                            ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today, ESGlobalSettings.authentication.ResourceID);
 
                                                             IList<GetCurrentWeekData.DateObject> dates = GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.ToString());
                                                             string monthname = App.Locator.TimeSheet.MonthName(ESGlobalSettings.SelectedDate.ToString());
@@ -330,8 +328,7 @@ namespace ESAnywhere.Views
                                                     }
                                                     else
                                                     {
-                                                        IList<TimeSheetTotalCalcResultDetails> TimeSheetTotalCalcResultDetails = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
-                                                        ESGlobalSettings.TimeSheetPanel = TimeSheetTotalCalcResultDetails;
+                                                        ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
 
                                                         IList<GetCurrentWeekData.DateObject> dates = GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.ToString());
                                                         string monthname = App.Locator.TimeSheet.MonthName(ESGlobalSettings.SelectedDate.ToString());
@@ -446,7 +443,7 @@ namespace ESAnywhere.Views
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
             scroll = new ScrollView();
-			GrdWeek1 = new Grid 
+			GrdWeek = new Grid 
 			{ 
 				Padding = 0, 
 				RowSpacing = 0, 
@@ -470,7 +467,7 @@ namespace ESAnywhere.Views
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.Fill
 			};
-            scroll.Content = GrdWeek1;
+            scroll.Content = GrdWeek;
             mainLayout = new StackLayout { Children = { monthStack, taskName, scroll }, Spacing = 1 };
         }
 
@@ -486,8 +483,8 @@ namespace ESAnywhere.Views
             Y = properties.OriginY;
 
 			App.Locator.Planning2.currentSelectedDate = ESGlobalSettings.SelectedDate;
-			var dummyDate = App.Locator.Planning2.currentSelectedDate;
-			var monthname = dummyDate.ToString("MMMM yyyy", ci);
+			var selectedDate = App.Locator.Planning2.currentSelectedDate;
+			var monthname = selectedDate.ToString("MMMM yyyy", ci);
 			monthLabl.Text = monthname.ToUpper();
 
 			weeklist = App.Locator.Planning2.GetWeekPlanningData(App.Locator.Planning2.currentSelectedDate.ToString());
@@ -501,11 +498,11 @@ namespace ESAnywhere.Views
 				// Pushing each cell back into the view model at load time records the starting
 				// values. Later comparisons in UpdatePlanningItem then flag only real edits.
 				App.Locator.Planning2.UpdatePlanningData(UpdatePlanningItem(weekCells[i]));
-				GrdWeek1.Children.Add(weekCells[i].View, 0, i);
+				GrdWeek.Children.Add(weekCells[i].View, 0, i);
 			}
 
             base.HeightRequest = monthStack.HeightRequest = Y * 0.08;
-			GrdWeek1.WidthRequest = X;
+			GrdWeek.WidthRequest = X;
         }
 
         /// <summary>
@@ -523,8 +520,8 @@ namespace ESAnywhere.Views
                 rightImage.IsVisible = false;
             }
 
-            DateTime dummyDate = DateTime.Now;
-            DateTime date = new DateTime(dummyDate.Year, dummyDate.Month, 1);
+            DateTime now = DateTime.Now;
+            DateTime date = new DateTime(now.Year, now.Month, 1);
 
             if (weeklist[0].FromDate < date.AddMonths(-2))
             {
@@ -643,14 +640,14 @@ namespace ESAnywhere.Views
                 if (rightImage.IsEnabled && rightImage.IsVisible)
                 {
                     DateTime date = DateTime.Now;
-                    DateTime dummyDate = new DateTime(date.Year, date.Month, 1);
-                    dummyDate = dummyDate.AddMonths(-2);
+                    DateTime earliestMonth = new DateTime(date.Year, date.Month, 1);
+                    earliestMonth = earliestMonth.AddMonths(-2);
                     // This finds the Monday on or before the date. Sunday gives 1, which becomes
                     // -6. Wednesday gives -2.
-                    int diff = 1 - (int)dummyDate.DayOfWeek;
+                    int diff = 1 - (int)earliestMonth.DayOfWeek;
                     if (diff > 0)
                         diff -= 7;
-                    DateTime fromdate = dummyDate.AddDays(diff);
+                    DateTime fromdate = earliestMonth.AddDays(diff);
                     if (weeklist[0].FromDate >= fromdate)
                     {
                         leftImage.IsVisible = true;
@@ -730,12 +727,11 @@ namespace ESAnywhere.Views
 		private bool CheckFirstCharacterDecimal()
 		{
 			Double val = 0.0;
-			bool number = Double.TryParse(weekCells[0].HoursEntered.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out val);
 
 			for (int i = 0; i < 7; i++)
 			{
-				number = Double.TryParse(weekCells[i].HoursEntered.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out val);
-				if (weekCells[i].isInValidHours || number == false || val < 0)
+				bool parsed = Double.TryParse(weekCells[i].HoursEntered.Replace(",", "."), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out val);
+				if (weekCells[i].isInValidHours || parsed == false || val < 0)
 				{
 					weekCells[i].HoursFocus = true;
 					return false;
@@ -756,8 +752,6 @@ namespace ESAnywhere.Views
         private PlanningItem UpdatePlanningItem(PlanningViewCell cell)
         {
             var item = (PlanningItem)cell.BindingContext;
-			var hoursEntered = cell.HoursEntered;
-			var hours = item.Hours;
 
 			if (Double.Parse(cell.HoursEntered.Replace(ESGlobalSettings.gStrDecimal_Seperator, "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture) != item.Hours || item.Comments != cell.CommentsEntered)
 			{
@@ -851,16 +845,16 @@ namespace ESAnywhere.Views
 
         private bool DayHoursLimit()
         {
-            IList<TimeSheetTotalCalcResultDetails> TimeSheetTotalCalcResultDetails = ESGlobalSettings.TimeSheetPanel;
+            IList<TimeSheetTotalCalcResultDetails> panelTotals = ESGlobalSettings.TimeSheetPanel;
             Double entered = 0.00;
-            for (var i = 0; i < TimeSheetTotalCalcResultDetails.Count; i++)
+            for (var i = 0; i < panelTotals.Count; i++)
             {
                 for (int j = 0; j < 7; j++)
                 {
-                    if (TimeSheetTotalCalcResultDetails[i].Date.ToString() == weeklist[0].FromDate.ToString())
+                    if (panelTotals[i].Date.ToString() == weeklist[0].FromDate.ToString())
                     {
                         entered = Double.Parse(weekCells[j].HoursEntered.Replace(ESGlobalSettings.gStrDecimal_Seperator, "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
-                        if (TimeSheetTotalCalcResultDetails[i].TotalTime + entered > 24)
+                        if (panelTotals[i].TotalTime + entered > 24)
                         {
                             return false;
                         }
