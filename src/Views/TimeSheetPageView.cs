@@ -36,7 +36,7 @@ namespace ESAnywhere.Views
         /// read [0], [3] and [6] as first day, middle day and last day. So it must always hold
         /// seven entries in date order.
         /// </summary>
-        IList<Pages.GetCurrentWeekData.DateObject> tempList { get; set; }
+        IList<Pages.GetCurrentWeekData.DateObject> shownWeek { get; set; }
        
 
         public TimeSheetPageView (IDevice device, IList<Pages.GetCurrentWeekData.DateObject> weekList, string MonthName)
@@ -45,7 +45,6 @@ namespace ESAnywhere.Views
 
             BindingContext = App.Locator.TimeSheet;
             App.Locator.TimeSheet.Navigation = Navigation;
-            var viewModel = App.Locator.TimeSheet;
             var sp = new DeviceSpecificProperties (device.Display);
             // Width and height come from device-specific origin values, not from the laid-out page
             // size, so every column width below is a fixed absolute value. For example, with Width
@@ -93,9 +92,8 @@ namespace ESAnywhere.Views
             };
             // The month label is placed at 0.6 × Width and is 0.8 × Width wide. With Width 375, it
             // starts at 225 and is 300 wide.
-            double proportionalOne = 0;
+            double monthLeft = 0.6;
             double monthWidth = Width * 0.8;
-            proportionalOne = 0.6;
             var leftArrow = new Image {
                 Source = "LeftArrow.png",
                 HeightRequest = 35,
@@ -125,7 +123,7 @@ namespace ESAnywhere.Views
             // This plain box takes the place of an arrow that cannot be used. It keeps the same
             // size and colour, so the grid cell does not collapse or change colour when an arrow
             // is hidden.
-            var BlankrightArrowLayout=new StackLayout{
+            var blankArrowLayout=new StackLayout{
                 WidthRequest = 15,
                 HeightRequest = 35,
                 BackgroundColor = Color.FromHex("#f2ae94"),
@@ -134,22 +132,22 @@ namespace ESAnywhere.Views
             };
             grid.Children.Add (leftArrowLayout, 0, 0);
             grid.Children.Add (rightArrowLayout, 8, 0);
-            tempList = weekList;
-            for (int i = 0; i < tempList.Count; i++) {
+            shownWeek = weekList;
+            for (int i = 0; i < shownWeek.Count; i++) {
                 // Each day cell goes into column i + 1. A list with more than seven entries would
                 // spill past column 8 and the right arrow.
-                grid.Children.Add (new TimeSheetCell (tempList [i]).View as View, (i + 1), 0);
+                grid.Children.Add (new TimeSheetCell (shownWeek [i]).View, (i + 1), 0);
             }
             var customerViews = new RelativeLayout {
                 HeightRequest = 75,
                 Padding = 0,
                 Children = {
                     {grid, Constraint.Constant(0), Constraint.Constant(0), Constraint.Constant(Width), Constraint.Constant(75)},
-                    {monthName , Constraint.Constant (Width * proportionalOne), Constraint.Constant (0), Constraint.Constant(monthWidth), Constraint.Constant(20)}
+                    {monthName , Constraint.Constant (Width * monthLeft), Constraint.Constant (0), Constraint.Constant(monthWidth), Constraint.Constant(20)}
 
                 }
             };
-            var monthName1 = new Label {
+            var monthBanner = new Label {
                 Text = MonthName.Replace (".", "").ToUpper (),
                 TextColor = constants.TimeSheet_customer_txt,
                 FontSize = 16,
@@ -158,9 +156,9 @@ namespace ESAnywhere.Views
                 HorizontalTextAlignment = TextAlignment.Center,
             };
 
-            AbsoluteLayout ci = new AbsoluteLayout ();
-            // These bounds only take effect for children of ci. monthName is never added to ci (it
-            // lives in customerViews), so only the grid bounds apply there.
+            AbsoluteLayout headerLayout = new AbsoluteLayout ();
+            // These bounds only take effect for children of headerLayout. monthName is never added to
+            // headerLayout (it lives in customerViews), so only the grid bounds apply there.
             AbsoluteLayout.SetLayoutFlags (grid, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds (grid, new Rectangle (0, 0, Width * 1f, 75));
             AbsoluteLayout.SetLayoutFlags (monthName, AbsoluteLayoutFlags.None);
@@ -171,7 +169,7 @@ namespace ESAnywhere.Views
             } else {
                 AbsoluteLayout.SetLayoutBounds (monthName, new Rectangle (Width * 0.4f, 0, 80, 20));
             }
-            ci.Children.Add (grid);
+            headerLayout.Children.Add (grid);
 
             var name = "Select Customer";
             if (ESGlobalSettings.CustomerName != null) {
@@ -255,11 +253,11 @@ namespace ESAnywhere.Views
                         CustNameBtn.Text = "Select Customer";
                         loadingService.Show ("Loading Please Wait");
                         App.Locator.TimeSheet.FavoriteTasks = await App.Locator.CustomerModel.GetFavoriteTaskList (ESGlobalSettings.authentication.ResourceID, ESGlobalSettings.SelectedDate);
-                        var FavoriteTask1 = App.Locator.TimeSheet.FavoriteTasks;
+                        var recentTasks = App.Locator.TimeSheet.FavoriteTasks;
                         ESGlobalSettings.FavTaskList = App.Locator.TimeSheet.FavoriteTasks;
-                        if (FavoriteTask1 != null && FavoriteTask1.Count > 0) {
-                            for (int i = 0; i < FavoriteTask1.Count; i++) {
-                                TaskExpansionLayout.Children.Add (new FavoriteTaskCell (FavoriteTask1 [i]).View);
+                        if (recentTasks != null && recentTasks.Count > 0) {
+                            for (int i = 0; i < recentTasks.Count; i++) {
+                                TaskExpansionLayout.Children.Add (new FavoriteTaskCell (recentTasks [i]).View);
                             }
                             // These flags tell the next build of this page to show the task list
                             // and to clear the activity list.
@@ -327,15 +325,15 @@ namespace ESAnywhere.Views
             // If any day of the shown week is on or before the first day of the month two months
             // back, the back arrow is swapped for the blank box. For example, on any day in May,
             // weeks that include March 1 or an earlier date cannot go further back.
-            for (int k = 0; k < tempList.Count; k++) {
+            for (int k = 0; k < shownWeek.Count; k++) {
 
                 DateTime today = DateTime.Now;
                 DateTime monthAndYear = new DateTime (today.Year, today.Month, 1);
                 
                 var firstAllowedTime = monthAndYear.AddMonths (-2);
-                if (tempList [k].CurrentDate <= firstAllowedTime) {
+                if (shownWeek [k].CurrentDate <= firstAllowedTime) {
                     grid.Children.Remove (leftArrowLayout);
-                    grid.Children.Add (BlankrightArrowLayout, 0, 0);
+                    grid.Children.Add (blankArrowLayout, 0, 0);
 
                     break;
 
@@ -343,13 +341,11 @@ namespace ESAnywhere.Views
 
             }
 
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
+            var leftArrowTap = new TapGestureRecognizer();
             // Back arrow: move one week earlier. The day before the first shown day is passed to
             // GetPreviousWeekData to get the previous week.
-            tapGestureRecognizer2.Tapped += async (object sender, System.EventArgs e) => {
+            leftArrowTap.Tapped += async (object sender, System.EventArgs e) => {
                 try {
-                    DateTime today = DateTime.Today;
-
                     DependencyService.Get<INetworkConnection>();
                     var conn = App.Locator.Login.CheckConnection();
                     var remote = await CrossConnectivity.Current.IsRemoteReachable (Constant.remote, Constant.port, 5000);
@@ -368,32 +364,32 @@ namespace ESAnywhere.Views
 
                     // Going back always makes a forward move possible, so the right arrow is put
                     // back first.
-                    grid.Children.Remove (BlankrightArrowLayout);
+                    grid.Children.Remove (blankArrowLayout);
                     grid.Children.Add (rightArrowLayout, 8, 0);
-                    today = Convert.ToDateTime (tempList [0].CurrentDate);
-                    today = today.AddDays (-1);
-                    var previousWeekList = Pages.GetCurrentWeekData.GetPreviousWeekData (today.ToString ());
+                    DateTime date = shownWeek [0].CurrentDate;
+                    date = date.AddDays (-1);
+                    var previousWeekList = Pages.GetCurrentWeekData.GetPreviousWeekData (date.ToString ());
                     for (int l = 0; l < previousWeekList.Count; l++) {
                         // New cells are added over the old ones in columns 1-7. The old cells stay
                         // in the grid's children.
-                        grid.Children.Add (new TimeSheetCell (previousWeekList [l]).View as View, (l + 1), 0);
+                        grid.Children.Add (new TimeSheetCell (previousWeekList [l]).View, (l + 1), 0);
                     }
 
                     // The middle day of the week names the month, so a week spanning two months is
                     // labelled by its fourth day.
-                    monthName1.Text = App.Locator.TimeSheet.MonthName (previousWeekList [3].CurrentDate.ToString ()).ToUpper ();
-                    tempList = previousWeekList;
+                    monthBanner.Text = App.Locator.TimeSheet.MonthName (previousWeekList [3].CurrentDate.ToString ()).ToUpper ();
+                    shownWeek = previousWeekList;
 
                     // The two-month limit is checked again after the move, so the back arrow is
                     // hidden once the limit is reached.
-                    for (int k = 0; k < tempList.Count; k++) {
+                    for (int k = 0; k < shownWeek.Count; k++) {
 
-                        DateTime today1 = DateTime.Now;
-                        DateTime monthAndYear = new DateTime (today1.Year, today1.Month, 1);
+                        DateTime today = DateTime.Now;
+                        DateTime monthAndYear = new DateTime (today.Year, today.Month, 1);
                         var firstAllowedTime = monthAndYear.AddMonths (-2);
-                        if (tempList [k].CurrentDate <= firstAllowedTime) {
+                        if (shownWeek [k].CurrentDate <= firstAllowedTime) {
                             grid.Children.Remove (leftArrowLayout);
-                            grid.Children.Add (BlankrightArrowLayout, 0, 0);
+                            grid.Children.Add (blankArrowLayout, 0, 0);
 
                             break;
 
@@ -406,22 +402,22 @@ namespace ESAnywhere.Views
             // Show and Hide run one after the other with no await between them, so the loading
             // indicator only covers the gesture registration.
             loadingService.Show ("Loading Please Wait");
-            leftArrow.GestureRecognizers.Add (tapGestureRecognizer2);
+            leftArrow.GestureRecognizers.Add (leftArrowTap);
             loadingService.Hide ();
             // If the week includes today, the forward arrow is replaced, so users cannot go into
             // future weeks.
-            for (int l = 0; l < tempList.Count; l++) {
-                if (tempList [l].CurrentDate == DateTime.Today.Date) {
+            for (int l = 0; l < shownWeek.Count; l++) {
+                if (shownWeek [l].CurrentDate == DateTime.Today.Date) {
                     grid.Children.Remove (rightArrowLayout);
-                    grid.Children.Add (BlankrightArrowLayout, 8, 0);
+                    grid.Children.Add (blankArrowLayout, 8, 0);
                     break;
                 }
             }
 
-            var tapGestureRecognizer3 = new TapGestureRecognizer();
+            var rightArrowTap = new TapGestureRecognizer();
             // Forward arrow: move one week later, starting the day after the last shown day
-            // (tempList[6]).
-            tapGestureRecognizer3.Tapped += async (object sender, System.EventArgs e) => {
+            // (shownWeek[6]).
+            rightArrowTap.Tapped += async (object sender, System.EventArgs e) => {
                 try {
                     DependencyService.Get<INetworkConnection>();
                     var conn = App.Locator.Login.CheckConnection();
@@ -438,24 +434,23 @@ namespace ESAnywhere.Views
                     } else {
                         // Going forward always makes going back possible again, so the left arrow
                         // is restored here.
-                        grid.Children.Remove (BlankrightArrowLayout);
+                        grid.Children.Remove (blankArrowLayout);
                         grid.Children.Add (leftArrowLayout, 0, 0);
                         loadingService.Show ("Loading Please Wait");
-                        IList<Pages.GetCurrentWeekData.DateObject> nextWeekList;
-                        DateTime today = Convert.ToDateTime (tempList [6].CurrentDate);
-                        today = today.AddDays (1);
-                        nextWeekList = Pages.GetCurrentWeekData.GetNextWeekData (today.ToString ());
+                        DateTime date = shownWeek [6].CurrentDate;
+                        date = date.AddDays (1);
+                        IList<Pages.GetCurrentWeekData.DateObject> nextWeekList = Pages.GetCurrentWeekData.GetNextWeekData (date.ToString ());
 
                         for (int i = 0; i < nextWeekList.Count; i++) {
-                            grid.Children.Add (new TimeSheetCell (nextWeekList [i]).View as View, (i + 1), 0);
+                            grid.Children.Add (new TimeSheetCell (nextWeekList [i]).View, (i + 1), 0);
                         }
-                        monthName1.Text = App.Locator.TimeSheet.MonthName (nextWeekList [3].CurrentDate.ToString ()).ToUpper ();
-                        tempList = nextWeekList;
+                        monthBanner.Text = App.Locator.TimeSheet.MonthName (nextWeekList [3].CurrentDate.ToString ()).ToUpper ();
+                        shownWeek = nextWeekList;
                 
-                        for (int k = 0; k < tempList.Count; k++) {
-                            if (tempList [k].CurrentDate == DateTime.Today.Date) {
+                        for (int k = 0; k < shownWeek.Count; k++) {
+                            if (shownWeek [k].CurrentDate == DateTime.Today.Date) {
                                 grid.Children.Remove (rightArrowLayout);
-                                grid.Children.Add (BlankrightArrowLayout, 8, 0);
+                                grid.Children.Add (blankArrowLayout, 8, 0);
                                 break;
                             }
                         }
@@ -467,7 +462,7 @@ namespace ESAnywhere.Views
                 // exceptions.
                 loadingService.Hide ();
             };
-            rightArrow.GestureRecognizers.Add (tapGestureRecognizer3);
+            rightArrow.GestureRecognizers.Add (rightArrowTap);
 
             Dash_toolbaritem.Clicked += async (object sender, System.EventArgs e) => {
                 // This acts as a one-shot latch. The success path leaves it false, so a later tap
@@ -539,8 +534,8 @@ namespace ESAnywhere.Views
                 Spacing = 0.5,
                 Padding = 0,
                 Children = {
-                    monthName1,
-                    ci,
+                    monthBanner,
+                    headerLayout,
                     CustNameBtn,
                     new ScrollView{Padding=0,
                         Content=ActivityExpansionLayout,
@@ -565,8 +560,7 @@ namespace ESAnywhere.Views
                         // This is awaited before the grid rebuild, so the old week stays on screen
                         // until the panel data arrives. Nothing catches an exception thrown here.
                         ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
-                        IList<Pages.GetCurrentWeekData.DateObject> currentWeekList;
-                currentWeekList = Pages.GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.Date.ToString());
+                IList<Pages.GetCurrentWeekData.DateObject> currentWeekList = Pages.GetCurrentWeekData.GetWeekData(ESGlobalSettings.SelectedDate.Date.ToString());
                App.Locator.TimeSheet.MonthName (ESGlobalSettings.SelectedDate.Date.ToString ());
                
                         grid.Children.Clear ();
@@ -575,28 +569,28 @@ namespace ESAnywhere.Views
                         grid.Children.Add (leftArrowLayout, 0, 0);
                         grid.Children.Add (rightArrowLayout, 8, 0);
                         
-                tempList = currentWeekList;
-                        for (int i = 0; i < tempList.Count; i++) {
-                            grid.Children.Add (new TimeSheetCell (tempList [i]).View as View, (i + 1), 0);
+                shownWeek = currentWeekList;
+                        for (int i = 0; i < shownWeek.Count; i++) {
+                            grid.Children.Add (new TimeSheetCell (shownWeek [i]).View, (i + 1), 0);
                         }
-                        monthName1.Text = App.Locator.TimeSheet.MonthName (tempList [3].CurrentDate.ToString ()).ToUpper ();
-                for(int l=0;l<tempList.Count;l++){
-                if (tempList [l].CurrentDate == DateTime.Today.Date) {
+                        monthBanner.Text = App.Locator.TimeSheet.MonthName (shownWeek [3].CurrentDate.ToString ()).ToUpper ();
+                for(int l=0;l<shownWeek.Count;l++){
+                if (shownWeek [l].CurrentDate == DateTime.Today.Date) {
                     grid.Children.Remove (rightArrowLayout);
-                    grid.Children.Add (BlankrightArrowLayout, 8, 0);
+                    grid.Children.Add (blankArrowLayout, 8, 0);
                     break;
                 }
                 }
 
-                        for (int k = 0; k < tempList.Count; k++) {
+                        for (int k = 0; k < shownWeek.Count; k++) {
 
                             DateTime today = DateTime.Now;
                             DateTime monthAndYear = new DateTime (today.Year, today.Month, 1);
                             
                             var firstAllowedTime = monthAndYear.AddMonths (-2);
-                            if (tempList [k].CurrentDate <= firstAllowedTime) {
+                            if (shownWeek [k].CurrentDate <= firstAllowedTime) {
                                 grid.Children.Remove (leftArrowLayout);
-                                grid.Children.Add (BlankrightArrowLayout, 0, 0);
+                                grid.Children.Add (blankArrowLayout, 0, 0);
 
                                 break;
 
