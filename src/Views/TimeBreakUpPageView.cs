@@ -76,7 +76,7 @@ namespace ESAnywhere.Views
 			
 			ExapandAll = new Label {
 
-				Text = ESGlobalSettings.ExpandText.ToString(),
+				Text = ESGlobalSettings.ExpandText,
 				BackgroundColor = constants.expand_bg,
 				TextColor = constants.expand_txt,
 				HeightRequest = 60,
@@ -93,7 +93,7 @@ namespace ESAnywhere.Views
 			};
 
 			
-			var expandLayout = new StackLayout {
+			var rowsLayout = new StackLayout {
 				
 				Padding = new Thickness (0, 0, 0, 0),
 				Spacing = 0,
@@ -106,7 +106,7 @@ namespace ESAnywhere.Views
 				ESGlobalSettings.WeekList = weekList;
 				ExpandLayout.IsVisible = true;
 				for (int i = 0; i < weekdata.Count; i++) {
-					expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
+					rowsLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
 				}
 			} else {
 				ExpandLayout.IsVisible = false;
@@ -120,13 +120,13 @@ namespace ESAnywhere.Views
 				});
 			}
 
-			var tapForToolbar = new TapGestureRecognizer ();
-			ExpandLayout.GestureRecognizers.Add (tapForToolbar);
-			ExapandAll.GestureRecognizers.Add (tapForToolbar);
+			var expandTap = new TapGestureRecognizer ();
+			ExpandLayout.GestureRecognizers.Add (expandTap);
+			ExapandAll.GestureRecognizers.Add (expandTap);
 
 			// The connectivity checks happen before the list is rebuilt. On failure the main page
 			// is replaced with an error page and the tap ends early.
-			tapForToolbar.Tapped += async delegate {
+			expandTap.Tapped += async delegate {
 
 				DependencyService.Get<INetworkConnection> ();
 				bool conn = App.Locator.Login.CheckConnection ();
@@ -159,32 +159,32 @@ namespace ESAnywhere.Views
 					// after an update or delete keep the current expanded or collapsed state.
 					expand = true;
 					if (weekdata!= null) {
-						expandLayout.Children.Clear ();
+						rowsLayout.Children.Clear ();
 						for (int i = 0; i < weekdata.Count; i++) {
-							expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
+							rowsLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
 						}
 					}
 				} else {
 					ExapandAll.Text = "Expand All";
 					expand = false;
 					if (weekdata!= null) {
-						expandLayout.Children.Clear ();
+						rowsLayout.Children.Clear ();
 						for (int i = 0; i < weekdata.Count; i++) {
-							expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
+							rowsLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
 						}
 					}
 				}
 				loadingService.Hide ();
 			};
 
-			var temp = new StackLayout{ Spacing = 0 };
-			temp.Children.Add (ExpandLayout);
-			temp.Children.Add (expandLayout);
+			var scrollContent = new StackLayout{ Spacing = 0 };
+			scrollContent.Children.Add (ExpandLayout);
+			scrollContent.Children.Add (rowsLayout);
 			// Bottom spacer roughly the height of the floating buttons (Y*0.084), so the last row
 			// is not hidden behind them.
-			temp.Children.Add (new StackLayout  { HeightRequest = Y * 0.084, WidthRequest = 50});
+			scrollContent.Children.Add (new StackLayout  { HeightRequest = Y * 0.084, WidthRequest = 50});
 
-			layout.Children.Add (new ScrollView { Content = temp }, Constraint.Constant (0), Constraint.Constant (0), Constraint.RelativeToParent((parent) => {
+			layout.Children.Add (new ScrollView { Content = scrollContent }, Constraint.Constant (0), Constraint.Constant (0), Constraint.RelativeToParent((parent) => {
 				return parent.Width;
 			}), Constraint.RelativeToParent((parent) => {
 				return parent.Height;
@@ -310,31 +310,30 @@ namespace ESAnywhere.Views
 
 
 
-									var date2 = DateTime.ParseExact (arg.Date, "yyyy-MM-dd", null).Date;
+									var entryDate = DateTime.ParseExact (arg.Date, "yyyy-MM-dd", null).Date;
 
 									// Moves the date forward to the Saturday of its week
 									// (DayOfWeek runs Sunday=0 to Saturday=6). For example,
 									// Wednesday 2024-05-15 has DayOfWeek 3, so it adds 6-3=3 days
 									// and gives Saturday 2024-05-18. The breakup list is then
 									// fetched for that week-ending date.
-									DateTime finalDate = date2.AddDays(6-(int)date2.DayOfWeek);
-									IList<Result> result1 = await App.Locator.TimeBreakUp.GetBreakUpFinalList(finalDate,ESGlobalSettings.authentication.ResourceID);
+									DateTime finalDate = entryDate.AddDays(6-(int)entryDate.DayOfWeek);
+									IList<Result> breakUpList = await App.Locator.TimeBreakUp.GetBreakUpFinalList(finalDate,ESGlobalSettings.authentication.ResourceID);
 
-									var times_panel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date,ESGlobalSettings.authentication.ResourceID);
-									ESGlobalSettings.TimeSheetPanel = times_panel;
-									weekdata = result1;
+									ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date,ESGlobalSettings.authentication.ResourceID);
+									weekdata = breakUpList;
 									if (weekdata != null && weekdata.Count > 0) {
-										expandLayout.Children.Clear ();
+										rowsLayout.Children.Clear ();
 										// Stores the freshly fetched list.
 										ESGlobalSettings.WeekList = weekdata;
 										ExpandLayout.IsVisible = true;
 
 										for (int i = 0; i < weekdata.Count; i++) {
-											expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
+											rowsLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
 										}
 
 									} else {
-										expandLayout.Children.Clear ();
+										rowsLayout.Children.Clear ();
 
 										// The loading overlay is hidden before the alert so the
 										// "No records found" dialog is not covered. Hide is called
@@ -396,29 +395,28 @@ namespace ESAnywhere.Views
 
 
 
-								var date1 = DateTime.ParseExact (arg.Date, "yyyy-MM-dd", null).Date;
+								var entryDate = DateTime.ParseExact (arg.Date, "yyyy-MM-dd", null).Date;
 
 								// Same week-ending step as the update handler: Sunday (0) adds 6
 								// days, Saturday (6) adds none, so every date maps to the Saturday
 								// of its own week.
-								DateTime finalDate1 = date1.AddDays(6-(int)date1.DayOfWeek);
+								DateTime finalDate = entryDate.AddDays(6-(int)entryDate.DayOfWeek);
 
-								IList<Result> result = await App.Locator.TimeBreakUp.GetBreakUpFinalList(finalDate1,ESGlobalSettings.authentication.ResourceID);
-								var times_panel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date,ESGlobalSettings.authentication.ResourceID);
-								ESGlobalSettings.TimeSheetPanel = times_panel;
+								IList<Result> result = await App.Locator.TimeBreakUp.GetBreakUpFinalList(finalDate,ESGlobalSettings.authentication.ResourceID);
+								ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date,ESGlobalSettings.authentication.ResourceID);
 								weekdata = result;
 
 								if (weekdata != null && weekdata.Count > 0) {
 
-									expandLayout.Children.Clear ();
+									rowsLayout.Children.Clear ();
 									ESGlobalSettings.WeekList = weekdata;
 									ExpandLayout.IsVisible = true;
 									for (int i = 0; i < weekdata.Count; i++) {
-										expandLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
+										rowsLayout.Children.Add (new ViewCells.TimeBreakUpViewCell(weekdata[i],expand,weekdata.Count).View);
 									}
 
 								} else {
-									expandLayout.Children.Clear ();
+									rowsLayout.Children.Clear ();
 
 									loadingService.Hide();
 									await DisplayAlert("ES Anywhere","No records found","OK");
@@ -435,9 +433,9 @@ namespace ESAnywhere.Views
 					// The counter belongs to this one popup, so the over-length alert is shown at
 					// most once per edit popup and not on every keystroke.
 					int count = 0;
-					userComment.TextChanged += delegate(object sender1, TextChangedEventArgs e1) {
-						var entry1 = sender1 as ExtendedEditor;
-						var val = entry1.Text;
+					userComment.TextChanged += delegate(object s, TextChangedEventArgs ea) {
+						var editor = s as ExtendedEditor;
+						var val = editor.Text;
 
 						// Anything longer than 100 characters is cut back to exactly 100. Setting
 						// Text triggers TextChanged again, but the length is then 100, which still
@@ -445,7 +443,7 @@ namespace ESAnywhere.Views
 						// because the text is already 100 characters long.
 						if (val.Length > 99) {
 							val = val.Substring (0, 100);
-							entry1.Text = val;
+							editor.Text = val;
 
 							if (count == 0)
 							{
@@ -473,10 +471,10 @@ namespace ESAnywhere.Views
 						// catch block, so no navigation happens.
 						Convert.ToInt32 (ESGlobalSettings.authentication.ResourceID);
 
-						var weekpage=new WelcomePageView(Resolver.Resolve<IDevice> (),ESGlobalSettings.authentication.ResourceName);
+						var welcomePage=new WelcomePageView(Resolver.Resolve<IDevice> (),ESGlobalSettings.authentication.ResourceName);
 						// Inserts the dashboard page beneath this one and then pops, which returns
 						// to the dashboard without an extra page on the stack.
-						this.Navigation.InsertPageBefore(weekpage, this);
+						this.Navigation.InsertPageBefore(welcomePage, this);
 						await this.Navigation.PopAsync();
 					}
 					catch (Exception ex) {
@@ -695,8 +693,8 @@ namespace ESAnywhere.Views
 			}), Constraint.RelativeToParent((parent) => {
 				return parent.Height - Y*0.118;
 			}));
-			int btn_status1 = App.Locator.TimeBreakUp.GetButtonStatus();
-			switch (btn_status1) {
+			int status = App.Locator.TimeBreakUp.GetButtonStatus();
+			switch (status) {
 
 			case 1:	
 				iOSButtons [1].IsEnabled = false;
@@ -784,9 +782,7 @@ namespace ESAnywhere.Views
 
 							var buttons = new StackLayout{ Children = { user_comments, done },Spacing=0 };   
 
-							var miscon = buttons;
-
-							CreatePopUp (miscon, 2, "ENTER COMMENTS");
+							CreatePopUp (buttons, 2, "ENTER COMMENTS");
 
 							user_comments.IsMainPopUp = true;
 
@@ -828,16 +824,16 @@ namespace ESAnywhere.Views
 								}
 							};
 
-							user_comments.TextChanged += delegate(object sender, TextChangedEventArgs e1) {
+							user_comments.TextChanged += delegate(object sender, TextChangedEventArgs e) {
 
-								var entry1 = sender as ExtendedEditor;
-								var val = entry1.Text;
+								var editor = sender as ExtendedEditor;
+								var val = editor.Text;
 								// Text over 100 characters is cut back to 100 at once, so a paste
 								// well past the limit gives one alert. The Text assignment triggers
 								// the event again, which then passes the check.
 								if (val.Length > 100) {
 									val = val.Remove (100);
-									entry1.Text = val;
+									editor.Text = val;
 									DisplayAlert("Message","Please enter character less than 100","OK");
 								}
 
