@@ -54,8 +54,7 @@ namespace ESAnywhere.Views
             else
                 listItems = App.Locator.Leaves.GetOnsiteTypes();
 
-            List<LeaveTypeBalance> leaveBal = new List<LeaveTypeBalance>();
-            leaveBal = App.Locator.Leaves.leaveBalance.ToList();
+            List<LeaveTypeBalance> leaveBal = App.Locator.Leaves.leaveBalance.ToList();
 
             // Users without the isIndie flag may pick any date from 1 January of last year to 31
             // December of next year.
@@ -554,8 +553,6 @@ namespace ESAnywhere.Views
                 {
                     // Validation runs in order and stops at the first problem: times, leave type,
                     // date order, then the reason.
-                    var checkA = StartDatePicker.Date;
-                    var checkB = EndDatePicker.Date;
                     if (StartTimePicker.SelectedIndex == -1)
                     {
                         await DisplayAlert("Leave application", "Please select the start time", "OK");
@@ -587,19 +584,19 @@ namespace ESAnywhere.Views
                         int workOption = 5;
                         if (ESGlobalSettings.authentication.isIndie)
                             workOption = 4;
-                        var LeaveId = new LeaveTypeBalance();
-                        var Leave = new LeaveType();
+                        var selectedBalance = new LeaveTypeBalance();
+                        var selectedType = new LeaveType();
                         LeaveInputDetails leave;
                         if (ESGlobalSettings.authentication.isIndie)
                         {
                             // Single throws if the picked name matches no balance or more than
                             // one. That exception is caught below, where the user is told, and the
                             // button is unlocked again.
-                            LeaveId = leaveBal.Single(s => s.LeaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]);
+                            selectedBalance = leaveBal.Single(s => s.LeaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]);
                         }
                         else
                         {
-                            Leave = App.Locator.Leaves.leaves.Single(s => s.leaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]);
+                            selectedType = App.Locator.Leaves.leaves.Single(s => s.leaveType == LeaveTypesPicker.Items[LeaveTypesPicker.SelectedIndex]);
                         }
 
                         // Dates are sent as "yyyy-MM-dd" followed by a time, which gives for
@@ -631,9 +628,9 @@ namespace ESAnywhere.Views
                                 WorkLocation = workOption,
                                 StartDate = fromDate + " " + fromTime,
                                 EndDate = toDate + " " + toTime,
-                                leaveID = LeaveId.LeaveId,
+                                leaveID = selectedBalance.LeaveId,
                                 Reason = EdReason.Text,
-                                AppliedLeaveBalance = LeaveId.Balance,
+                                AppliedLeaveBalance = selectedBalance.Balance,
                                 AdvanceLeave = 3,
                                 YesNoValue = false
                             };
@@ -644,7 +641,7 @@ namespace ESAnywhere.Views
                                 WorkLocation = workOption,
                                 StartDate = fromDate + " " + fromTime,
                                 EndDate = toDate + " " + toTime,
-                                leaveID = Leave.LeaveID,
+                                leaveID = selectedType.LeaveID,
                                 Reason = EdReason.Text,
                                 AppliedLeaveBalance = 0,
                                 AdvanceLeave = 3,
