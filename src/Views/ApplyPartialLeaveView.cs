@@ -24,7 +24,7 @@ namespace ESAnywhere.Views
     {
         ESProperties.Constant constants;
 
-        ListView DirectionsList;
+        ListView LeaveDaysList;
 
         bool IsTapToolbar;
         double X;
@@ -85,8 +85,8 @@ namespace ESAnywhere.Views
 
             #region ToolbarItems
 
-            var DoneToolbarItem = new ToolbarItem { Icon = "Dashboard.png" };
-            ToolbarItems.Add(DoneToolbarItem);
+            var DashboardToolbarItem = new ToolbarItem { Icon = "Dashboard.png" };
+            ToolbarItems.Add(DashboardToolbarItem);
 
             #endregion
 
@@ -129,9 +129,9 @@ namespace ESAnywhere.Views
                 HorizontalTextAlignment = TextAlignment.Center
             };
 
-            DatePicker StartDateLabel;
+            DatePicker StartDatePicker;
 
-            StartDateLabel = new CustomDatePicker
+            StartDatePicker = new CustomDatePicker
             {
                 Format = "dd/MM/yyyy",
                 MinimumDate = from,
@@ -150,7 +150,7 @@ namespace ESAnywhere.Views
             };
 
             startDateStack.Children.Add(LabelVacationStart);
-            startDateStack.Children.Add(StartDateLabel);
+            startDateStack.Children.Add(StartDatePicker);
             startDateStack.Padding = new Thickness(00, 0, 10, 0);
 
 
@@ -300,12 +300,12 @@ namespace ESAnywhere.Views
             // must be reassigned together.
             ESGlobalSettings.PartialLeaveList = partial.PartialLeaveList_Main;
 
-            DirectionsList = new ListView();
-            DirectionsList.ItemsSource = partial.PartialLeaveList_Main;
-            DirectionsList.ItemTemplate = new DataTemplate(typeof(PartialLeaveCell));
+            LeaveDaysList = new ListView();
+            LeaveDaysList.ItemsSource = partial.PartialLeaveList_Main;
+            LeaveDaysList.ItemTemplate = new DataTemplate(typeof(PartialLeaveCell));
 
-            DirectionsList.RowHeight = 35;
-            DirectionsList.SeparatorColor = Color.FromHex("#d65c5c"); //matte red
+            LeaveDaysList.RowHeight = 35;
+            LeaveDaysList.SeparatorColor = Color.FromHex("#d65c5c"); //matte red
 
             StackLayout ListViewMainLayout = new StackLayout
             {
@@ -317,16 +317,16 @@ namespace ESAnywhere.Views
                 VerticalOptions = LayoutOptions.Fill
             };
 
-            ListViewMainLayout.Children.Add(DirectionsList);
+            ListViewMainLayout.Children.Add(LeaveDaysList);
 
-            StackLayout ListViewMainLayout2 = new StackLayout();
-            ListViewMainLayout2.Children.Add(EnterLeaveHoursGridMain);
-            ListViewMainLayout2.Children.Add(ListViewMainLayout);
-            ListViewMainLayout2.HeightRequest = 190;
-            ListViewMainLayout2.BackgroundColor = constants.navigationColor;
-            ListViewMainLayout2.Orientation = StackOrientation.Vertical;
-            ListViewMainLayout2.Spacing = 0;
-            ListViewMainLayout2.Padding = new Thickness(0);
+            StackLayout ListViewOuterLayout = new StackLayout();
+            ListViewOuterLayout.Children.Add(EnterLeaveHoursGridMain);
+            ListViewOuterLayout.Children.Add(ListViewMainLayout);
+            ListViewOuterLayout.HeightRequest = 190;
+            ListViewOuterLayout.BackgroundColor = constants.navigationColor;
+            ListViewOuterLayout.Orientation = StackOrientation.Vertical;
+            ListViewOuterLayout.Spacing = 0;
+            ListViewOuterLayout.Padding = new Thickness(0);
 
             #endregion
 
@@ -369,7 +369,7 @@ namespace ESAnywhere.Views
             applyStack.VerticalOptions = LayoutOptions.EndAndExpand;
 
             StackLayout bottomStack = new StackLayout();
-            bottomStack.Children.Add(ListViewMainLayout2);
+            bottomStack.Children.Add(ListViewOuterLayout);
             // EdReason is added here directly, so the reason StackLayout built above ends up with
             // no child on screen.
             bottomStack.Children.Add(EdReason);
@@ -450,8 +450,7 @@ namespace ESAnywhere.Views
                 }
             };
 
-            ToolbarItem ications = DoneToolbarItem;
-            ications.Clicked += async (sender, e) =>
+            DashboardToolbarItem.Clicked += async (sender, e) =>
             {
 
                 // Blocks repeated taps while the async navigation runs. The flag is set back to
@@ -541,15 +540,15 @@ namespace ESAnywhere.Views
             // The end date's handler, also run by the start date's when the end date is already
             // the new start date, as setting it then raises no DateSelected.
             EventHandler<DateChangedEventArgs> endDateSelected = null;
-            StartDateLabel.DateSelected += (object sender, DateChangedEventArgs e) =>
+            StartDatePicker.DateSelected += (object sender, DateChangedEventArgs e) =>
             {
                 // The isAlertDisplayed flags are shared globals. When a flag is set, this one
                 // event is skipped and the flag is cleared, so a date change made while an alert
                 // is up does not cascade.
-                if (!ESGlobalSettings.isAlertDisplayedStart && EndDatePicker.Date == StartDateLabel.Date)
+                if (!ESGlobalSettings.isAlertDisplayedStart && EndDatePicker.Date == StartDatePicker.Date)
                     endDateSelected(EndDatePicker, e);
                 else if (!ESGlobalSettings.isAlertDisplayedStart)
-                    EndDatePicker.Date = StartDateLabel.Date;
+                    EndDatePicker.Date = StartDatePicker.Date;
                 else
                     ESGlobalSettings.isAlertDisplayedStart = false;
             };
@@ -562,18 +561,17 @@ namespace ESAnywhere.Views
                     // An end date before the start date is rejected and reset to the start date.
                     // That reset raises DateSelected again with a valid range, and the list
                     // reloads then.
-                    if (StartDateLabel.Date > EndDatePicker.Date)
+                    if (StartDatePicker.Date > EndDatePicker.Date)
                     {
                         await App.Locator.Leaves.dialogs.AlertAsync("Leave end date should be greater than or equal to the leave start date", "Leave application", "OK");
-                        EndDatePicker.Date = StartDateLabel.Date;
+                        EndDatePicker.Date = StartDatePicker.Date;
                         return;
                     }
 
                     loadingService.Show("Loading");
-                    PartialLeaveList leaveList = new PartialLeaveList();
                     // ConvertDateTime turns both dates into the string the leave service expects;
                     // any reload replaces earlier leave hours entered per day.
-                    leaveList = await App.Locator.Leaves.GetPartialLeave(App.Locator.Login.ConvertDateTime(StartDateLabel.Date), App.Locator.Login.ConvertDateTime(EndDatePicker.Date));
+                    PartialLeaveList leaveList = await App.Locator.Leaves.GetPartialLeave(App.Locator.Login.ConvertDateTime(StartDatePicker.Date), App.Locator.Login.ConvertDateTime(EndDatePicker.Date));
                     // A failed load gives null: the days shown can't be applied for the new dates.
                     if (leaveList == null)
                     {
@@ -585,8 +583,8 @@ namespace ESAnywhere.Views
                     }
                     // Clears the selection before swapping the source so no stale row stays
                     // highlighted.
-                    DirectionsList.SelectedItem = null;
-                    DirectionsList.ItemsSource = leaveList.PartialLeaveList_Main;
+                    LeaveDaysList.SelectedItem = null;
+                    LeaveDaysList.ItemsSource = leaveList.PartialLeaveList_Main;
                     ESGlobalSettings.PartialLeaveList = leaveList.PartialLeaveList_Main;
 
 
@@ -662,7 +660,7 @@ namespace ESAnywhere.Views
                                     postData.EndDate = App.Locator.Login.ConvertDateTime(EndDatePicker.Date);
                                     postData.Reason = EdReason.Text;
                                     postData.ResourceID = Convert.ToInt32(ESGlobalSettings.authentication.ResourceID);
-                                    postData.StartDate = App.Locator.Login.ConvertDateTime(StartDateLabel.Date);
+                                    postData.StartDate = App.Locator.Login.ConvertDateTime(StartDatePicker.Date);
                                     postData.leaveBalance = vacation;
                                     var result = await App.Locator.Leaves.ApplyPartialLeave(postData);
                                     if (result)
