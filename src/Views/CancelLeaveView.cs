@@ -117,7 +117,7 @@ namespace ESAnywhere.Views
 			// Counts prompts so the reason reminder is shown at most once for the life of this
 			// page.
 			int alert = 0;
-			MessagingCenter.Subscribe<Application,CancelCell>(this, "Alert", (sender1,arg) => {
+			MessagingCenter.Subscribe<Application,CancelCell>(this, "Alert", (sender,arg) => {
 				if(alert==0){
 					DisplayAlert("Cancel Leave request", "Please enter the reason.", "OK");
 					alert++;
