@@ -23,7 +23,7 @@ namespace ESAnywhere.Views
         public string EmployeeName = "";
         bool bExit=true;
         private bool _RememberMe = true;
-        bool ShowMe = true;
+        bool PasswordHidden = true;
         private bool RememberMe
         {
             get
@@ -91,12 +91,10 @@ namespace ESAnywhere.Views
             img.HeightRequest = Y * 0.2;
             img.WidthRequest = X*0.5;
 
-            var emptyLabel = new Label { BackgroundColor = constants.bg_color, HeightRequest = Y * 0.01 };
-
             //user name
-            var lbl1 = new Image { Source = "Username.png" };
-            lbl1.HeightRequest = Y * 0.027;
-            lbl1.WidthRequest = Y * 0.027;
+            var userNameIcon = new Image { Source = "Username.png" };
+            userNameIcon.HeightRequest = Y * 0.027;
+            userNameIcon.WidthRequest = Y * 0.027;
             var userName = new Entry
             {
                 BackgroundColor = constants.bg_color,
@@ -106,9 +104,9 @@ namespace ESAnywhere.Views
             };
 
             //password
-            var lbl2 = new Image { Source = "Password.png" };
-            lbl2.HeightRequest = Y * 0.027;
-            lbl2.WidthRequest = Y * 0.027;
+            var passwordIcon = new Image { Source = "Password.png" };
+            passwordIcon.HeightRequest = Y * 0.027;
+            passwordIcon.WidthRequest = Y * 0.027;
             var password = new NormalEntry
             {
                 IsPassword = true,
@@ -135,7 +133,7 @@ namespace ESAnywhere.Views
 
             //set remember me check box and layout
             var chk = new CheckBox { Checked = true, DefaultText = "Remember me", FontSize = 20 };
-            var label = new Label { BackgroundColor = constants.bg_color, TextColor = constants.fore_color, FontSize = 16, HorizontalTextAlignment = TextAlignment.Center, VerticalOptions = LayoutOptions.Center };
+            var versionLabel = new Label { BackgroundColor = constants.bg_color, TextColor = constants.fore_color, FontSize = 16, HorizontalTextAlignment = TextAlignment.Center, VerticalOptions = LayoutOptions.Center };
             StackLayout rememberme = new StackLayout();
             
 
@@ -187,9 +185,9 @@ namespace ESAnywhere.Views
             companyPicker.SelectedIndex = 0;
             companyPicker.SelectedIndexChanged += (sender, e) =>
             {
-                var name = model.companyDetails.Single(p => p.CompanyName == companies[companyPicker.SelectedIndex]);
+                var company = model.companyDetails.Single(p => p.CompanyName == companies[companyPicker.SelectedIndex]);
 
-                App.Locator.Login.CurrentComapnyID = name.CompanyID;
+                App.Locator.Login.CurrentComapnyID = company.CompanyID;
             };
 
             // set image for show password
@@ -229,7 +227,7 @@ namespace ESAnywhere.Views
             //get current build number
             var build_no = loadingService.GetBuildNumber();
             //build number on the bottom of the screen
-            label.Text = "Version No : " + build_no;
+            versionLabel.Text = "Version No : " + build_no;
 
             if (retrive[2] == "true")
             {
@@ -244,15 +242,15 @@ namespace ESAnywhere.Views
                 mainGrid.Children.Add(img, 1, 4, 1, 2);
                 mainGrid.Children.Add(companiesIcon, 1, 2, 3, 4);
                 mainGrid.Children.Add(companyPicker, 2, 4, 3,4);
-                mainGrid.Children.Add(lbl1, 1, 2, 5, 6);
+                mainGrid.Children.Add(userNameIcon, 1, 2, 5, 6);
                 mainGrid.Children.Add(userName, 2, 4, 5, 6);
-                mainGrid.Children.Add(lbl2, 1, 2, 7, 8);
+                mainGrid.Children.Add(passwordIcon, 1, 2, 7, 8);
                 mainGrid.Children.Add(absLayout, 2, 4, 7, 8);
                 mainGrid.Children.Add(rememberme, 1, 4, 9, 10);
                 mainGrid.Children.Add(button, 1, 4, 11, 12);
                 mainGrid.Children.Add(alert, 1, 2, 13, 14);
                 mainGrid.Children.Add(alertmsg, 2, 4, 13, 14);
-                mainGrid.Children.Add(label, 1, 4, 15, 16);
+                mainGrid.Children.Add(versionLabel, 1, 4, 15, 16);
 
                 //remeber me gesture recoginzer
                 var tappedGestureRecognizer = new TapGestureRecognizer();
@@ -349,15 +347,15 @@ namespace ESAnywhere.Views
                                     model.RememberUserName(userName.Text);
 
                                     ESGlobalSettings.Password = password.Text;
-                                    var welcomepage1 = new WelcomePageView(ESAnywhere.Core.IOC.Resolver.Resolve<IDevice>(), EmployeeName);
-                                    await Navigation.PushAsync(welcomepage1);
+                                    var welcomepage = new WelcomePageView(ESAnywhere.Core.IOC.Resolver.Resolve<IDevice>(), EmployeeName);
+                                    await Navigation.PushAsync(welcomepage);
                                 }
                             }
-                            catch (Exception e1)
+                            catch (Exception ex)
                             {
-                                Insights.Report(e1);
+                                Insights.Report(ex);
                                 GeneralAlert alertMessage = new GeneralAlert();
-                                alertMessage.AlertMsg("ES Anywhere", e1.Message, "OK");
+                                alertMessage.AlertMsg("ES Anywhere", ex.Message, "OK");
                             }
                         }
 
@@ -382,8 +380,8 @@ namespace ESAnywhere.Views
 
                 tappedEyeGesture.Tapped += (object sender, EventArgs e) =>
                 {
-                    ShowMe = !ShowMe;
-                    if (!ShowMe)
+                    PasswordHidden = !PasswordHidden;
+                    if (!PasswordHidden)
                     {
                         password.IsPassword = false;
                         ShowPassword.Source = "OpenEye";
@@ -417,12 +415,12 @@ namespace ESAnywhere.Views
             {
                 model.RememberME("", "", "false", 0);
 
-                StringBuilder username1 = new StringBuilder(username);
+                StringBuilder nameBuilder = new StringBuilder(username);
                 if (username.Length > 0)
-                    username1[0] = username1.ToString().ToUpper()[0];
+                    nameBuilder[0] = nameBuilder.ToString().ToUpper()[0];
                 if (username.IndexOf(' ') + 1 < username.Length)
-                    username1[username.IndexOf(' ') + 1] = username1.ToString().ToUpper()[username.IndexOf(' ') + 1];
-                username = username1.ToString();
+                    nameBuilder[username.IndexOf(' ') + 1] = nameBuilder.ToString().ToUpper()[username.IndexOf(' ') + 1];
+                username = nameBuilder.ToString();
 
                 model.RememberUserName(username);
                 var login = new LoginPage(ESAnywhere.Core.IOC.Resolver.Resolve<IDevice>(), username);
