@@ -89,7 +89,7 @@ namespace ESAnywhere.Views
                                     // The user name must be read before authentication is set to
                                     // null on the next line, because after that it can no longer
                                     // be reached.
-                                    var username = ((string)ESGlobalSettings.authentication.ResourceName).ToString();
+                                    var username = ESGlobalSettings.authentication.ResourceName.ToString();
                                     ESGlobalSettings.authentication = null;
 
                                     var login = App.Locator.Login;
@@ -122,7 +122,7 @@ namespace ESAnywhere.Views
                     // The reachability probe waits up to 5000 ms. It runs even when
                     // CheckConnection already failed, because both results are taken before any
                     // branch is chosen.
-                    bool bloconn = await CrossConnectivity.Current.IsRemoteReachable(ESProperties.Constant.remote, ESProperties.Constant.port, 5000);
+                    bool reachable = await CrossConnectivity.Current.IsRemoteReachable(ESProperties.Constant.remote, ESProperties.Constant.port, 5000);
 
                     if (!conn)
                         {
@@ -133,7 +133,7 @@ namespace ESAnywhere.Views
                             Xamarin.Forms.Application.Current.MainPage = errpage;
                             await Navigation.PopToRootAsync();
                         }
-                    else if (!bloconn)
+                    else if (!reachable)
                     {
                        
                             var errorpage = new ErrorPage("Not reachable!");
@@ -144,14 +144,11 @@ namespace ESAnywhere.Views
                         {
                             loadingService.Show("Loading Please Wait");
                         
-                            LeaveTypesWithCheck leaveCheck = new LeaveTypesWithCheck();
+                            LeaveTypesWithCheck leaveCheck = await App.Locator.Leaves.CheckPartialLeave();
 
-                            leaveCheck = await App.Locator.Leaves.CheckPartialLeave();
-
-                            PartialLeaveList Partial = new PartialLeaveList();
                             // Passing the same date as start and end asks for today's partial
                             // leave only.
-                            Partial =await App.Locator.Leaves.GetPartialLeave(App.Locator.Login.ConvertDateTime(DateTime.Today.Date),App.Locator.Login.ConvertDateTime(DateTime.Today.Date));
+                            PartialLeaveList Partial =await App.Locator.Leaves.GetPartialLeave(App.Locator.Login.ConvertDateTime(DateTime.Today.Date),App.Locator.Login.ConvertDateTime(DateTime.Today.Date));
                             // A null check result counts the same as having no leaves assigned,
                             // and shows the same alert.
                             if (leaveCheck != null)
@@ -233,7 +230,7 @@ namespace ESAnywhere.Views
                         try
                         {
                             bool conn = App.Locator.Login.CheckConnection();
-                            bool bloconn = await CrossConnectivity.Current.IsRemoteReachable(ESProperties.Constant.remote, ESProperties.Constant.port, 5000);
+                            bool reachable = await CrossConnectivity.Current.IsRemoteReachable(ESProperties.Constant.remote, ESProperties.Constant.port, 5000);
 
                             if (!conn)
                             {
@@ -242,7 +239,7 @@ namespace ESAnywhere.Views
                                 Xamarin.Forms.Application.Current.MainPage = errpage;
                                 await Navigation.PopToRootAsync();
                             }
-                            else if (!bloconn)
+                            else if (!reachable)
                             {
 
                                 var errorpage = new ErrorPage("Not reachable!");
