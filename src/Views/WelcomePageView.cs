@@ -89,10 +89,10 @@ namespace ESAnywhere.Views
                 TextColor = Color.White,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            var Name = EmpName.Split(' ');
+            var nameParts = EmpName.Split(' ');
             // Long names over 20 characters are broken onto one line per word so the label fits
             // beside the photo.
-            if (EmpName.Length > 20 && Name.Length >= 1)
+            if (EmpName.Length > 20 && nameParts.Length >= 1)
             {
                 labelEmployeeName.Text = EmpName.Replace(' ', '\n');
             }
@@ -217,7 +217,7 @@ namespace ESAnywhere.Views
                  try
                 {
                     bool IsNetWorkAvailable = App.Locator.Login.CheckConnection();
-                    var isConnected = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, 5000);
+                    var isReachable = await CrossConnectivity.Current.IsRemoteReachable(Constant.remote, Constant.port, 5000);
                    
                     // The device connection is checked first, so "No connection!" takes priority
                     // over "Not reachable!" when both fail. The reachability probe runs either way
@@ -230,13 +230,13 @@ namespace ESAnywhere.Views
                         Application.Current.MainPage = error;
                         await Navigation.PopToRootAsync();
                     }
-                    else if (!isConnected)
+                    else if (!isReachable)
                     {
                         var error = new ErrorPage("Not reachable!");
                         Application.Current.MainPage = error;
                         await Navigation.PopToRootAsync();
                     }
-                    else if (isConnected == true)
+                    else if (isReachable == true)
                     {
                         ESGlobalSettings.SelectedDate = Convert.ToDateTime(e.Date, CultureInfo.InvariantCulture);
 
@@ -270,12 +270,12 @@ namespace ESAnywhere.Views
                                 ESGlobalSettings.TimeSheetPanel = await App.Locator.TimeSheet.GetTimeSheetPanelFinalList(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
                                 var myCollection = GetCurrentWeekData.GetWeekData(e.Date.ToString());
                                 ESGlobalSettings.DashboardCall = true;
-                                string Todaysdate = App.Locator.TimeSheet.MonthName(e.Date.ToString());
-                                var profilePage = new TimeSheetPageView(Resolver.Resolve<IDevice>(), myCollection, Todaysdate);
+                                string monthName = App.Locator.TimeSheet.MonthName(e.Date.ToString());
+                                var timeSheetPage = new TimeSheetPageView(Resolver.Resolve<IDevice>(), myCollection, monthName);
                                 // The timesheet page is inserted beneath this page and this page
                                 // is then popped, so the timesheet replaces the welcome page on
                                 // the stack instead of sitting on top of it.
-                                Navigation.InsertPageBefore(profilePage, this);
+                                Navigation.InsertPageBefore(timeSheetPage, this);
                                 await Navigation.PopAsync();
                                 _calendarView.IsEnabled = false;
                                 loadingService.Hide();
@@ -310,17 +310,17 @@ namespace ESAnywhere.Views
                         App.Locator.Login.ImageExist = false;
                         // The resource name is copied before authentication is set to null,
                         // because the login page and RememberUserName still need it afterwards.
-                        var tempResourceName = ESGlobalSettings.authentication.ResourceName.ToString();
+                        var resourceName = ESGlobalSettings.authentication.ResourceName.ToString();
                         ESGlobalSettings.authentication = null;
-                        var temp = App.Locator.Login;
+                        var login = App.Locator.Login;
                         // This clears the remembered credentials but keeps the user name, so the
                         // login page can open prefilled.
-                        temp.RememberME("","","false", 0);
-                        temp.RememberUserName(tempResourceName);
-                        var profilePage = new LoginPage(Resolver.Resolve<IDevice>(), tempResourceName);
+                        login.RememberME("","","false", 0);
+                        login.RememberUserName(resourceName);
+                        var loginPage = new LoginPage(Resolver.Resolve<IDevice>(), resourceName);
                         // Same replace-by-insert-and-pop as the date selection, so after logout
                         // the back button cannot return to this page.
-                        Navigation.InsertPageBefore(profilePage, this);
+                        Navigation.InsertPageBefore(loginPage, this);
                         await Navigation.PopAsync();
                       
                     }
@@ -338,15 +338,6 @@ namespace ESAnywhere.Views
                 // PanelShowing is flipped first, so the branch below reflects the new state: true
                 // slides the content left to reveal the menu.
                 PanelShowing = !PanelShowing;
-                var dimView = new StackLayout();
-                dimView.Padding = new Thickness(0 , 20 , 0 , 0);
-                dimView.Spacing = 0;
-                dimView.WidthRequest = X;
-                var dimViewColor = Color.Black;
-                dimView.BackgroundColor = dimViewColor.MultiplyAlpha(0.5);
-                dimView.VerticalOptions = LayoutOptions.Center;
-                dimView.HorizontalOptions = LayoutOptions.Center;
-                dimView.HeightRequest = Y * 0.86;
                 if (PanelShowing == true)
                 {
                     var bounds = main.Bounds;
@@ -363,12 +354,12 @@ namespace ESAnywhere.Views
                     // Tapping the visible strip of the left page closes the panel; the recognizer
                     // removes itself in its handler so taps add no duplicates.
                     leftPageLayout.GestureRecognizers.Add(tap);
-                    tap.Tapped += (sender1, e1) =>
+                    tap.Tapped += (tapSender, tapArgs) =>
                     {
                         _calendarView.IsEnabled = true;                      
-                        var bounds1 = main.Bounds;
-                        var NewBounds1 = new Rectangle(0, 0, X * 2, bounds1.Height);
-                        main.LayoutTo(NewBounds1, 250, Easing.CubicIn);
+                        var currentBounds = main.Bounds;
+                        var closedBounds = new Rectangle(0, 0, X * 2, currentBounds.Height);
+                        main.LayoutTo(closedBounds, 250, Easing.CubicIn);
                         _calendarView.IsVisible = true;
                         // The tap close path flips PanelShowing back, keeping it in step with the
                         // menu button toggle.
