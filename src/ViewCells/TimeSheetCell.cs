@@ -41,7 +41,7 @@ namespace ESAnywhere.ViewCells
                 colortodatevalue = Color.FromHex("#cc8c73");
             }
 
-            Label label1 = new Label
+            Label dayLabel = new Label
             {
                 Text = (dtCurrentDate.Day).ToString(),
                 TextColor = colortodatevalue,
@@ -50,7 +50,7 @@ namespace ESAnywhere.ViewCells
                 VerticalOptions = LayoutOptions.Center
             };
 
-            Label label2 = new Label
+            Label weekdayLabel = new Label
             {
                 Text = dtCurrentDate.DayOfWeek.ToString().Substring(0, 3).ToUpper(),
                 TextColor = colortodatevalue,
@@ -59,7 +59,7 @@ namespace ESAnywhere.ViewCells
                 VerticalOptions = LayoutOptions.Center
             };
 
-            Label label3 = new Label
+            Label hoursLabel = new Label
             {
                 Text = (currentDateObj.hours).ToString(),
                 TextColor = colortodatevalue,
@@ -72,7 +72,7 @@ namespace ESAnywhere.ViewCells
             {
                 Padding = new Thickness(0, 20, 0, 20),
                 Spacing = 0,
-                Children = { label1, label2, label3 },
+                Children = { dayLabel, weekdayLabel, hoursLabel },
                 BackgroundColor = Color.FromHex("#f2ae94")
             };
 
@@ -89,12 +89,12 @@ namespace ESAnywhere.ViewCells
                         loadingService.Show("Loading Please Wait");
                         // Moves forward to the Saturday ending the week, since Sunday counts as 0:
                         // a Wednesday (3) moves +3 days, and a Sunday moves +6.
-                        System.DateTime startdate = dtCurrentDate.AddDays(6 - (int)dtCurrentDate.DayOfWeek);
-                        App.Locator.TimeBreakUp.refernecDate = startdate;
+                        System.DateTime weekEndDate = dtCurrentDate.AddDays(6 - (int)dtCurrentDate.DayOfWeek);
+                        App.Locator.TimeBreakUp.refernecDate = weekEndDate;
                         // The breakdown list and the status both have to load before the page is
                         // built, because the page gets the list in its constructor.
-                        var result = await App.Locator.TimeBreakUp.GetBreakUpFinalList(startdate, ESGlobalSettings.authentication.ResourceID);
-                        App.Locator.TimeBreakUp.status = await App.Locator.TimeBreakUp.TimesheetSatus(startdate, ESGlobalSettings.authentication.ResourceID);
+                        var result = await App.Locator.TimeBreakUp.GetBreakUpFinalList(weekEndDate, ESGlobalSettings.authentication.ResourceID);
+                        App.Locator.TimeBreakUp.status = await App.Locator.TimeBreakUp.TimesheetSatus(weekEndDate, ESGlobalSettings.authentication.ResourceID);
                         // Opens a new page with every row closed, so the label starts at "Expand
                         // All".
                         ESGlobalSettings.ExpandText = "Expand All";
