@@ -107,10 +107,10 @@ namespace ESAnywhere.ViewCells
 		{
 			// X and Y come from the device display and size every absolute width and height below.
 			// For example, if X is 400, the row is 76 high and the zoom column is 36 wide.
-			var obj = new DeviceSpecificProperties (_device.Display);
+			var deviceProperties = new DeviceSpecificProperties (_device.Display);
 
-			X = obj.OriginX;
-			Y = obj.OriginY;
+			X = deviceProperties.OriginX;
+			Y = deviceProperties.OriginY;
 
 			date = new Label () {				
 				FontSize = 12,
@@ -237,8 +237,8 @@ namespace ESAnywhere.ViewCells
 
 			View = parentGrid;
 
-			comments.TextChanged+=(sender1, e1)=>{
-				ExtendedEditor ext = sender1 as ExtendedEditor;
+			comments.TextChanged+=(sender, e)=>{
+				ExtendedEditor ext = sender as ExtendedEditor;
 				var str = ext.Text;
 				if(str.Length>100)
 				{
@@ -381,14 +381,14 @@ namespace ESAnywhere.ViewCells
 			hours.Text=objPlanningItem.Hours.ToString ();
 
 			if (objPlanningItem.Comments != null) {
-				comments.Text = objPlanningItem.Comments.ToString ();
-				commentsLbl.Text = objPlanningItem.Comments.ToString ();
+				comments.Text = objPlanningItem.Comments;
+				commentsLbl.Text = objPlanningItem.Comments;
 			}
 
 			// SetPlanningValue subscribes a new hours handler on every call and never removes the
 			// old ones. If the method runs more than once on the same cell, one change will trigger
 			// several handlers.
-			hours.TextChanged += (sender1, e1) => {
+			hours.TextChanged += (sender, e) => {
 				// Clearing hours that were saved as positive marks the item for deletion. Typing
 				// the hours back in does not clear isDelete.
 				if(hours.Text == "0" || string.IsNullOrEmpty(hours.Text.Trim()))
