@@ -11,23 +11,23 @@ namespace ESAnywhere.ViewCells
     /// </summary>
     public class CustomerViewCell : ViewCell
     {
-        CustomerItem departmentLoader;
+        CustomerItem customerItem;
         public Label custfreezed;
 
         protected override void OnBindingContextChanged()
         {
             // Cached before the base call so the BindingContextChanged handler, which base raises,
             // reads the new item.
-            departmentLoader = (CustomerItem)BindingContext;
+            customerItem = (CustomerItem)BindingContext;
 
             base.OnBindingContextChanged();
-            if (departmentLoader == null)
+            if (customerItem == null)
             {
                 // Context can be null when the cell is recycled or cleared; the row then keeps its
                 // previous enabled state.
                 return;
             }
-            if (departmentLoader.freezedcustomer == "Yes")
+            if (customerItem.freezedcustomer == "Yes")
             {
                 // Overwrites the bound label text with a normalised "Yes" or "No".
                 custfreezed.Text = "Yes";
@@ -57,16 +57,16 @@ namespace ESAnywhere.ViewCells
 
                 custfreezed.SetBinding(Label.TextProperty, new Binding("freezedcustomer"));
 
-                var internalCustomerSearchLayout = new Label
+                var customerNameLabel = new Label
                 {
                     WidthRequest = 350,
                     TextColor = Color.FromHex("#dd7979"),
                     FontSize = 16, HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center
                 };
-                internalCustomerSearchLayout.SetBinding(Label.TextProperty, "customerName");
+                customerNameLabel.SetBinding(Label.TextProperty, "customerName");
 
-                var vetDetailsLayout = new StackLayout
+                var customerLayout = new StackLayout
                 {
                     Padding = new Thickness(20, 0, 40, 0),
                     Spacing = 20,
@@ -74,30 +74,30 @@ namespace ESAnywhere.ViewCells
                     Orientation = StackOrientation.Horizontal,
                     BackgroundColor = Color.White,
                     HeightRequest = 50,
-                    Children = { internalCustomerSearchLayout, Radio_Button }
+                    Children = { customerNameLabel, Radio_Button }
                 };
 
-                View = vetDetailsLayout;
+                View = customerLayout;
 
                 // Runs after OnBindingContextChanged has cached the item, and also sets the radio
                 // image height by frozen state.
                 this.BindingContextChanged += (object sender, EventArgs e) =>
                 {
-                    if (departmentLoader != null)
+                    if (customerItem != null)
                     {
-                        if (departmentLoader.freezedcustomer == "Yes")
+                        if (customerItem.freezedcustomer == "Yes")
                         {
                             Radio_Button.HeightRequest = 150;
-                            vetDetailsLayout.IsEnabled = false;
-                            View = vetDetailsLayout;
+                            customerLayout.IsEnabled = false;
+                            View = customerLayout;
                             View.IsEnabled = false;
 
                         }
                         else
                         {
                             Radio_Button.HeightRequest = 14;
-                            vetDetailsLayout.IsEnabled = true;
-                            View = vetDetailsLayout;
+                            customerLayout.IsEnabled = true;
+                            View = customerLayout;
                             View.IsEnabled = true;
                         }
                     }
