@@ -23,7 +23,7 @@ namespace ESAnywhere.ViewCells
         public FavoriteTaskCell(Favorite task)
         {
             bFreeze = false;
-            var lblDate = new Label
+            var lblCustomer = new Label
             {
                 Text = task.CustomerName,
                 FontSize = 12,
@@ -50,11 +50,11 @@ namespace ESAnywhere.ViewCells
                 bFreeze = true;
                 image.Source = "Freezed.png";
             }
-            var stcklatoutdateandlock = new StackLayout
+            var stackCustomerAndLock = new StackLayout
             {
                 Spacing = 0,
                 Orientation = StackOrientation.Horizontal,
-                Children = { lblDate, image },
+                Children = { lblCustomer, image },
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.FromHex("#f1f0f0"),
                 VerticalOptions = LayoutOptions.FillAndExpand
@@ -76,7 +76,7 @@ namespace ESAnywhere.ViewCells
                 Spacing = 0,
                 Padding = new Thickness(4, 0, 0, 0),
                 Orientation = StackOrientation.Vertical,
-                Children = { stcklatoutdateandlock, lblTaskName },
+                Children = { stackCustomerAndLock, lblTaskName },
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.FromHex("#f1f0f0"),
                 VerticalOptions = LayoutOptions.FillAndExpand
@@ -129,8 +129,8 @@ namespace ESAnywhere.ViewCells
                         // The customer ID is stored globally as a string, then parsed back to
                         // an int for the planning call.
                         ESGlobalSettings.CustomerID = customerID;
-                        int customerid = Int32.Parse(ESGlobalSettings.CustomerID);
-                        var planningData = await App.Locator.Planning2.GetPlanningDataList(ResourceId, timsheetDate, taskID, customerid);
+                        int parsedCustomerID = Int32.Parse(ESGlobalSettings.CustomerID);
+                        var planningData = await App.Locator.Planning2.GetPlanningDataList(ResourceId, timsheetDate, taskID, parsedCustomerID);
                         // The planning data is stored on the shared view model before
                         // LogPlanView is built, so it is already there when the page is
                         // created.
