@@ -14,7 +14,7 @@ namespace ESAnywhere.ViewCells
     /// </summary>
     public class TimeBreakUpViewCell : ViewCell
     {
-         int totalchildcount;
+         int openRowCount;
         private bool _PanelShowing;
         private bool PanelShowing
         {
@@ -151,8 +151,8 @@ namespace ESAnywhere.ViewCells
                     // Example: with 7 day rows and all 7 opened, the counter equals
                     // TotalChildCount and the page label turns to "Collapse All"; any other count
                     // shows "Expand All".
-                    totalchildcount = int.Parse(ESGlobalSettings.TimesheetBreakupValue.ToString());
-                    if (totalchildcount == TotalChildCount)
+                    openRowCount = ESGlobalSettings.TimesheetBreakupValue;
+                    if (openRowCount == TotalChildCount)
                     {
                         ESGlobalSettings.ExpandText = "Collapse All";
                     }
