@@ -58,7 +58,7 @@ namespace ESAnywhere.ViewCells
                 VerticalOptions = LayoutOptions.FillAndExpand,
             };
 
-            StackLayout CustomerLayout = new StackLayout
+            StackLayout ActivityLayout = new StackLayout
             {
                 Padding = (0),
                 Spacing = 0,
@@ -97,15 +97,15 @@ namespace ESAnywhere.ViewCells
                     PanelShowing = !PanelShowing;
                     if (PanelShowing)
                     {
-                        // The panel is added to the end of CustomerLayout, below the header, and
+                        // The panel is added to the end of ActivityLayout, below the header, and
                         // removed on the next tap; the open state lives only in PanelShowing.
-                        CustomerLayout.Children.Add(innerLayout);
+                        ActivityLayout.Children.Add(innerLayout);
                         innerLayout.IsVisible = true;
                         innerLayout.Focus();
                     }
                     else
                     {   
-                        CustomerLayout.Children.Remove(innerLayout);
+                        ActivityLayout.Children.Remove(innerLayout);
                         innerLayout.IsVisible = false;
                     }  
                    
@@ -130,7 +130,7 @@ namespace ESAnywhere.ViewCells
             };
             
             perspectiveLayout.GestureRecognizers.Add(gestureRecognizer);
-            View = CustomerLayout;
+            View = ActivityLayout;
         }
     }
 }

@@ -53,7 +53,7 @@ namespace ESAnywhere.ViewCells
                 BackgroundColor = Color.FromHex("#f1f0f0"),
             };
 
-            StackLayout ActivityLayout = new StackLayout
+            StackLayout ProjectLayout = new StackLayout
             {
                 Padding = (0),
                 Spacing = 0,
@@ -87,14 +87,14 @@ namespace ESAnywhere.ViewCells
                 PanelShowing = !PanelShowing;
                 if (PanelShowing)
                 {
-                    ActivityLayout.Children.Add(innerLayout);
+                    ProjectLayout.Children.Add(innerLayout);
                     innerLayout.IsVisible = true;
                     ExpandIcon.Source = "Collapse.png";
                 }
                 else
                 {
 
-                    ActivityLayout.Children.Remove(innerLayout);
+                    ProjectLayout.Children.Remove(innerLayout);
                     innerLayout.IsVisible = false;
                     ExpandIcon.Source = "TimeBreakUpExpand.png";
                 }
@@ -104,7 +104,7 @@ namespace ESAnywhere.ViewCells
             };
 
             perspectiveLayout.GestureRecognizers.Add(gestureRecognizer);
-            View = ActivityLayout;
+            View = ProjectLayout;
         }
     }
 }
