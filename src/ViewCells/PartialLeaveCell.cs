@@ -56,7 +56,7 @@ namespace ESAnywhere.ViewCells
 
             // Nested grid that stacks the date above the weekday, each in one row of the outer
             // height.
-            Grid LeaveHoursGrid = new Grid
+            Grid DateDayGrid = new Grid
             {
                 RowSpacing = 0,
                 ColumnSpacing = 0,
@@ -112,7 +112,7 @@ namespace ESAnywhere.ViewCells
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
             Date.SetBinding(Label.TextProperty, "Date");
-            LeaveHoursGrid.Children.Add(Date,0,1,0,1);
+            DateDayGrid.Children.Add(Date,0,1,0,1);
 
             Label Day = new Label
             {
@@ -123,8 +123,8 @@ namespace ESAnywhere.ViewCells
             };
 
             Day.SetBinding(Label.TextProperty, "Day");
-            LeaveHoursGrid.Children.Add(Day, 0, 1, 1, 2);
-            viewGrid.Children.Add(LeaveHoursGrid, 0, 1, 0, 2);
+            DateDayGrid.Children.Add(Day, 0, 1, 1, 2);
+            viewGrid.Children.Add(DateDayGrid, 0, 1, 0, 2);
 
 
             // This label has transparent text and exists only to carry the bound IsHoliday value,
@@ -141,20 +141,20 @@ namespace ESAnywhere.ViewCells
 
             // This label shows the scheduled hours for the day and is also the upper limit used by
             // the handlers.
-            Label LeaveHours = new Label
+            Label WorkHoursLabel = new Label
             {
                 FontSize = 13,
                 TextColor = Color.Gray,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            LeaveHours.SetBinding(Label.TextProperty, "WorkHours");
-            viewGrid.Children.Add(LeaveHours, 2, 3, 0, 2);
+            WorkHoursLabel.SetBinding(Label.TextProperty, "WorkHours");
+            viewGrid.Children.Add(WorkHoursLabel, 2, 3, 0, 2);
             
 
             // The editable leave-hours field. The numeric keyboard limits input on most devices,
             // but the handlers still reject anything that does not parse.
-            ExtendedEntry WorkHours = new ExtendedEntry
+            ExtendedEntry LeaveHoursEntry = new ExtendedEntry
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -168,9 +168,9 @@ namespace ESAnywhere.ViewCells
             };
             // Two-way target for the row's leave hours. Assigning an empty string in the handlers
             // also clears the bound value.
-            WorkHours.SetBinding(Entry.TextProperty, "LeaveHours");
+            LeaveHoursEntry.SetBinding(Entry.TextProperty, "LeaveHours");
 
-            leaveHoursGrid.Children.Add(WorkHours, 0, 1, 0, 1);
+            leaveHoursGrid.Children.Add(LeaveHoursEntry, 0, 1, 0, 1);
             viewGrid.Children.Add(leaveHoursGrid, 4, 5, 0, 2);
 
             // Vertical dividers fill the thin columns 1 and 3 across both rows.
@@ -181,7 +181,7 @@ namespace ESAnywhere.ViewCells
             // On losing focus, the entry is checked again and the outcome is published under "abc"
             // with this row's date. Every rejection clears the text and publishes "0", so
             // subscribers never keep a rejected value for this date.
-            WorkHours.Unfocused += (sender, e) =>
+            LeaveHoursEntry.Unfocused += (sender, e) =>
             {
                 
                 // TextUnFocus is set by TextChanged when the text ends in a single decimal digit
@@ -195,35 +195,32 @@ namespace ESAnywhere.ViewCells
 
                     // Empty text publishes "0" for the date, so clearing the field clears the
                     // leave hours.
-                    if (WorkHours.Text != string.Empty)
+                    if (LeaveHoursEntry.Text != string.Empty)
                     {
-                        if (WorkHours.Text != null)
+                        if (LeaveHoursEntry.Text != null)
                         {
                             // Text equal to "0", the separator and "0" is neither validated nor
                             // published, so the last published value for this date stays.
-                            if (WorkHours.Text != "0" + ESGlobalSettings.gStrDecimal_Seperator + "0")
+                            if (LeaveHoursEntry.Text != "0" + ESGlobalSettings.gStrDecimal_Seperator + "0")
                             {
-                                double ResWorkHrs = 0;
+                                double ResLeaveHrs = 0;
                                 // A comma is mapped to a dot before parsing with the invariant
                                 // culture, so both separators are accepted.
                                 // NumberStyles.AllowDecimalPoint allows no sign, whitespace or
                                 // thousands separator, so text such as "-1" or "1 5" fails here
                                 // and goes to the "valid hours" branch.
-                                if (double.TryParse(WorkHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out ResWorkHrs))
+                                if (double.TryParse(LeaveHoursEntry.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out ResLeaveHrs))
                                 {
 
-                                    double WorkHrsValue = 0;
-                                    double LeaveHrsValue = 0;
-
-                                    WorkHrsValue = Double.Parse(WorkHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                                    double LeaveHrsValue = Double.Parse(LeaveHoursEntry.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
                                     // The limit is the scheduled hours shown in the label bound to
                                     // "WorkHours", parsed the same way. Entries above it are
                                     // rejected, and equal values pass.
-                                    LeaveHrsValue = Double.Parse(LeaveHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                                    double WorkHrsValue = Double.Parse(WorkHoursLabel.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
 
-                                    if (WorkHrsValue < 0)
+                                    if (LeaveHrsValue < 0)
                                     {
-                                        WorkHours.Text = string.Empty;
+                                        LeaveHoursEntry.Text = string.Empty;
                                         MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter valid hours.");
 
                                         var messageModel = new MessagingCenterData();
@@ -232,9 +229,9 @@ namespace ESAnywhere.ViewCells
                                         MessagingCenter.Send(this, "abc", messageModel);
                                         return;
                                     }
-                                    else if (WorkHrsValue > LeaveHrsValue)
+                                    else if (LeaveHrsValue > WorkHrsValue)
                                     {
-                                        WorkHours.Text = string.Empty;
+                                        LeaveHoursEntry.Text = string.Empty;
                                         MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter hours less than or equal to Work Hours");
 
                                         var messageModel = new MessagingCenterData();
@@ -252,14 +249,14 @@ namespace ESAnywhere.ViewCells
                                         // The value is re-formatted rather than split from the raw
                                         // text, so a comma entry such as "1,25" is measured the
                                         // same as "1.25".
-                                        string[] EnteredHours = WorkHrsValue.ToString().Split(Convert.ToChar(decimalSeperator));
+                                        string[] EnteredHours = LeaveHrsValue.ToString().Split(Convert.ToChar(decimalSeperator));
 
 
                                         if (EnteredHours.Length > 1)
                                         {
                                             if (EnteredHours[1].Length > 2)
                                             {
-                                                WorkHours.Text = string.Empty;
+                                                LeaveHoursEntry.Text = string.Empty;
                                                 // Sets MessagingCenterAlert for this rejection. The
                                                 // value is not read in this cell.
                                                 ESGlobalSettings.MessagingCenterAlert = true;
@@ -279,7 +276,7 @@ namespace ESAnywhere.ViewCells
                                                 // clear it and publish "0".
                                                 var messageModel = new MessagingCenterData();
                                                 messageModel.Date = Date.Text;
-                                                messageModel.LeaveHours = WorkHours.Text;
+                                                messageModel.LeaveHours = LeaveHoursEntry.Text;
                                                 MessagingCenter.Send(this, "abc",messageModel);
                                             }
 
@@ -291,9 +288,9 @@ namespace ESAnywhere.ViewCells
                                         // remainder. This runs after the decimal-count branch, so
                                         // a value with two decimals that is not a quarter, such as
                                         // 1.10, is first published and then cleared with "0".
-                                        if (WorkHrsValue % 0.25 != 0)
+                                        if (LeaveHrsValue % 0.25 != 0)
                                         {
-                                            WorkHours.Text = string.Empty;
+                                            LeaveHoursEntry.Text = string.Empty;
                                             ESGlobalSettings.MessagingCenterAlert = true;
                                             MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
 
@@ -309,7 +306,7 @@ namespace ESAnywhere.ViewCells
                                 }
                                 else
                                 {
-                                    WorkHours.Text = string.Empty;
+                                    LeaveHoursEntry.Text = string.Empty;
 
                                     MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter valid hours..");
 
@@ -339,13 +336,13 @@ namespace ESAnywhere.ViewCells
                     ESGlobalSettings.TextUnFocus = false;
                     var messageModel = new MessagingCenterData();
                     messageModel.Date = Date.Text;
-                    messageModel.LeaveHours = WorkHours.Text;
+                    messageModel.LeaveHours = LeaveHoursEntry.Text;
                     // A value left as typed, such as "1.2", that is not a quarter is rejected
                     // like in the branch above.
                     double DeferredHrs = 0;
-                    if (double.TryParse(WorkHours.Text?.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out DeferredHrs) && DeferredHrs % 0.25 != 0)
+                    if (double.TryParse(LeaveHoursEntry.Text?.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out DeferredHrs) && DeferredHrs % 0.25 != 0)
                     {
-                        WorkHours.Text = string.Empty;
+                        LeaveHoursEntry.Text = string.Empty;
                         MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
                         messageModel.LeaveHours = "0";
                     }
@@ -358,31 +355,28 @@ namespace ESAnywhere.ViewCells
             // a set of Text made while Text is being set. TextChangeAlert is set with each such
             // clear so that the nested call takes the else branch, resets the flag and skips
             // validation.
-            WorkHours.TextChanged += (sender, e) =>
+            LeaveHoursEntry.TextChanged += (sender, e) =>
             {
                 // Read again on each keystroke for the same reason as in Unfocused.
                 ESGlobalSettings.gStrDecimal_Seperator = ESProperties.Constant.Get_Decimal_Separator();
 
                 if (!ESGlobalSettings.TextChangeAlert)
                 {
-                    if (WorkHours.Text != string.Empty)
+                    if (LeaveHoursEntry.Text != string.Empty)
                     {
-                        if (WorkHours.Text != null)
+                        if (LeaveHoursEntry.Text != null)
                         {
-                            if (WorkHours.Text != "0" + ESGlobalSettings.gStrDecimal_Seperator + "0")
+                            if (LeaveHoursEntry.Text != "0" + ESGlobalSettings.gStrDecimal_Seperator + "0")
                             {
-                                double ResWorkHrs = 0;
-                                if (double.TryParse(WorkHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out ResWorkHrs))
+                                double ResLeaveHrs = 0;
+                                if (double.TryParse(LeaveHoursEntry.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out ResLeaveHrs))
                                 {
-                                    double WorkHrsValue = 0;
-                                    double LeaveHrsValue = 0;
+                                    double LeaveHrsValue = Double.Parse(LeaveHoursEntry.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                                    double WorkHrsValue = Double.Parse(WorkHoursLabel.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
 
-                                    WorkHrsValue = Double.Parse(WorkHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
-                                    LeaveHrsValue = Double.Parse(LeaveHours.Text.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
-
-                                    if (WorkHrsValue < 0)
+                                    if (LeaveHrsValue < 0)
                                     {
-                                        WorkHours.Text = string.Empty;
+                                        LeaveHoursEntry.Text = string.Empty;
                                         ESGlobalSettings.TextChangeAlert = true;
                                         MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter valid hours.");
 
@@ -392,9 +386,9 @@ namespace ESAnywhere.ViewCells
                                         MessagingCenter.Send(this, "abc", messageModel);
                                         return;
                                     }
-                                    else if (WorkHrsValue > LeaveHrsValue)
+                                    else if (LeaveHrsValue > WorkHrsValue)
                                     {
-                                        WorkHours.Text = string.Empty;
+                                        LeaveHoursEntry.Text = string.Empty;
                                         ESGlobalSettings.TextChangeAlert = true;
                                         MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter hours less than or equal to Work Hours");
 
@@ -413,14 +407,14 @@ namespace ESAnywhere.ViewCells
                                         // counts the decimals the value really has. For example,
                                         // 1.5 splits into "1" and "5", and 1.125 gives "125",
                                         // which has three digits and is rejected.
-                                        string[] EnteredHours = WorkHrsValue.ToString().Split(Convert.ToChar(decimalSeperator));
+                                        string[] EnteredHours = LeaveHrsValue.ToString().Split(Convert.ToChar(decimalSeperator));
 
 
                                         if (EnteredHours.Length > 1)
                                         {
                                             if (EnteredHours[1].Length > 2)
                                             {
-                                                WorkHours.Text = string.Empty;
+                                                LeaveHoursEntry.Text = string.Empty;
                                                 ESGlobalSettings.TextChangeAlert = true;
                                                 MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Upto 2 Decimal values allowed.");
 
@@ -454,9 +448,9 @@ namespace ESAnywhere.ViewCells
                                                     // check is then skipped and the flag is reset here.
                                                     if (!ESGlobalSettings.TextChangeAlert)
                                                     {
-                                                        if (WorkHrsValue % 0.25 != 0)
+                                                        if (LeaveHrsValue % 0.25 != 0)
                                                         {
-                                                            WorkHours.Text = string.Empty;
+                                                            LeaveHoursEntry.Text = string.Empty;
                                                             ESGlobalSettings.TextChangeAlert = true;
                                                             MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
 
@@ -471,7 +465,7 @@ namespace ESAnywhere.ViewCells
                                                             // deferred is published immediately.
                                                             var messageModel = new MessagingCenterData();
                                                             messageModel.Date = Date.Text;
-                                                            messageModel.LeaveHours = WorkHours.Text;
+                                                            messageModel.LeaveHours = LeaveHoursEntry.Text;
                                                             MessagingCenter.Send(this, "abc", messageModel);
                                                         }
                                                     }
@@ -491,9 +485,9 @@ namespace ESAnywhere.ViewCells
                                             // A whole number must still be a multiple of 0.25.
                                             // Only text that failed to round-trip with a fraction,
                                             // or whole hours, reach this branch.
-                                            if (WorkHrsValue % 0.25 != 0)
+                                            if (LeaveHrsValue % 0.25 != 0)
                                             {
-                                                WorkHours.Text = string.Empty;
+                                                LeaveHoursEntry.Text = string.Empty;
                                                 ESGlobalSettings.TextChangeAlert = true;
                                                 MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter data in multiples of 0.25.");
                                                 return;
@@ -503,9 +497,9 @@ namespace ESAnywhere.ViewCells
                                                 // A value with no fractional part that is longer
                                                 // than four characters is rejected, for example
                                                 // "12345" or "00008".
-                                                if (WorkHours.Text.Length > 4)
+                                                if (LeaveHoursEntry.Text.Length > 4)
                                                 {
-                                                    WorkHours.Text = string.Empty;
+                                                    LeaveHoursEntry.Text = string.Empty;
                                                     MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Upto 2 Decimal values allowed.");
 
                                                     var messageModel = new MessagingCenterData();
@@ -520,7 +514,7 @@ namespace ESAnywhere.ViewCells
                                                     // hours for this date.
                                                     var messageModel = new MessagingCenterData();
                                                     messageModel.Date = Date.Text;
-                                                    messageModel.LeaveHours = WorkHours.Text;
+                                                    messageModel.LeaveHours = LeaveHoursEntry.Text;
                                                     MessagingCenter.Send(this, "abc", messageModel);
                                                 }
                                             }
@@ -529,7 +523,7 @@ namespace ESAnywhere.ViewCells
                                 }
                                 else
                                 {
-                                    WorkHours.Text = string.Empty;
+                                    LeaveHoursEntry.Text = string.Empty;
                                     ESGlobalSettings.TextChangeAlert = true;
                                     MessagingCenter.Send(this, ESGlobalSettings.MessagingCenterPartialLeaveAlert, "Please enter valid hours..");
 
@@ -551,11 +545,11 @@ namespace ESAnywhere.ViewCells
                     // The integer comparison is reached only when the text was not cleared, and it
                     // drops whole-hour values above the scheduled hours.
                     ESGlobalSettings.TextChangeAlert = false;
-                    if (WorkHours.Text != string.Empty)
+                    if (LeaveHoursEntry.Text != string.Empty)
                     {
-                        if (Convert.ToInt32(WorkHours.Text) > Convert.ToInt32(LeaveHours.Text))
+                        if (Convert.ToInt32(LeaveHoursEntry.Text) > Convert.ToInt32(WorkHoursLabel.Text))
                         {
-                            WorkHours.Text = string.Empty;
+                            LeaveHoursEntry.Text = string.Empty;
                         }
                     }
                 }
@@ -565,13 +559,13 @@ namespace ESAnywhere.ViewCells
             // "08" becomes "8" and "0.5" becomes ".5". A value of "0" becomes empty.
             this.Appearing += (sender, e) =>
             {
-                if (WorkHours.Text != null)
+                if (LeaveHoursEntry.Text != null)
                 {
-                    if (WorkHours.Text != string.Empty)
+                    if (LeaveHoursEntry.Text != string.Empty)
                     {
                         // Trimming happens before the holiday check, so the locked label shows the
                         // trimmed text.
-                        WorkHours.Text = WorkHours.Text.TrimStart('0');
+                        LeaveHoursEntry.Text = LeaveHoursEntry.Text.TrimStart('0');
                         // Rows whose bound IsHoliday text is "1" are locked. The entry is swapped
                         // for a read-only label that shows the same text, and the row is shaded
                         // grey. This happens only when the row already has hours, so an empty
@@ -580,14 +574,14 @@ namespace ESAnywhere.ViewCells
                         {
                             Label label = new Label
                             {
-                                Text = WorkHours.Text,
+                                Text = LeaveHoursEntry.Text,
                                 FontSize = 13,
                                 TextColor = Color.Gray,
                                 HorizontalTextAlignment = TextAlignment.Center,
                                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                                 VerticalOptions = LayoutOptions.CenterAndExpand
                             };
-                            leaveHoursGrid.Children.Remove(WorkHours);
+                            leaveHoursGrid.Children.Remove(LeaveHoursEntry);
                             leaveHoursGrid.Children.Add(label, 0, 1, 0, 1);
                             viewGrid.BackgroundColor = Color.FromHex("#dcdcdc");
                         }
