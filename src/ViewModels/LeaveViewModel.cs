@@ -94,8 +94,7 @@ namespace ESAnywhere.ViewModels
         public IList<LeaveTypeBalance> UpdateLeaveBalance(int previndex, int currentIndex, List<LeaveTypeBalance> currentBal)
         {
             int days = currentIndex - previndex;
-            IList<LeaveTypeBalance> totalList = new List<LeaveTypeBalance>();
-            totalList = currentBal;
+            IList<LeaveTypeBalance> totalList = currentBal;
             for (int i = 0; i < totalList.Count; i++)
             {
                 if (ESGlobalSettings.authentication.isIndie)
@@ -185,8 +184,7 @@ namespace ESAnywhere.ViewModels
             {
                 postData.Source = 2;
             }
-            bool canCheckIn = await PartialLeaveRetrieve.ApplyPartialLeave(postData);
-            return canCheckIn;
+            return await PartialLeaveRetrieve.ApplyPartialLeave(postData);
 
         }
 
