@@ -100,8 +100,7 @@ namespace ESAnywhere.ViewModels
             alert = "";
             ESGlobalSettings.Imagebool = false;
 
-            Authentication authentication;
-            authentication = await LoginRetrieve.GetLogin(username, pass, compId);
+            Authentication authentication = await LoginRetrieve.GetLogin(username, pass, compId);
 
             if (authentication != null)
             {
@@ -110,9 +109,8 @@ namespace ESAnywhere.ViewModels
                     ESGlobalSettings.authentication = authentication;
                     alert = "";
                     SaveUserDataOnLogIn(authentication); // saving user credentials
-                    var w = App.Locator.Welcome;
-                    var status = await LoginRetrieve.GetTimeEnteredStatus(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
-                    w.Status = status;
+                    var welcome = App.Locator.Welcome;
+                    welcome.Status = await LoginRetrieve.GetTimeEnteredStatus(DateTime.Today.Date, ESGlobalSettings.authentication.ResourceID);
                     App.Locator.TimeBreakUp.isIndie = authentication.isIndie;
 
                     HttpClient httpClient = new HttpClient();
