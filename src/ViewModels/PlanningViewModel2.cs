@@ -54,8 +54,7 @@ namespace ESAnywhere.ViewModels
         }
         public async Task<bool> SavePlanningFinalList(int taskID, int resourceID, DateTime date, IList<PlanningItem> pi)
         {
-            bool ch = await SavePlanningService.PostPlanningDataList(taskID, resourceID, date, pi);
-            return ch;
+            return await SavePlanningService.PostPlanningDataList(taskID, resourceID, date, pi);
         }
 
         public string PlanningComment
@@ -75,13 +74,11 @@ namespace ESAnywhere.ViewModels
         }
         public string MonthName(string Date)
         {
-            DateTime dateNow =Convert.ToDateTime(Date);
-            return dateNow.ToString("MMM-yyyy");
+            return Convert.ToDateTime(Date).ToString("MMM-yyyy");
         }
         public void UpdatePlanningData(PlanningItem objPlanningItem)
         {
-            var isContain = PlanningData.Any(cus => cus.FromDate == objPlanningItem.FromDate);
-            var existPlanningItem = PlanningData.FirstOrDefault(cus => cus.FromDate == objPlanningItem.FromDate);
+            var existPlanningItem = PlanningData.FirstOrDefault(item => item.FromDate == objPlanningItem.FromDate);
             if (existPlanningItem != null)
             {
                 existPlanningItem.Hours = objPlanningItem.Hours;
@@ -135,10 +132,10 @@ namespace ESAnywhere.ViewModels
             }
             for (int i = 0; i < 7; i++)
             {
-                var isContain = PlanningData.FirstOrDefault(cus => cus.FromDate == startDateOfWeek.AddDays(i));
-                if (isContain != null)
+                var existPlanningItem = PlanningData.FirstOrDefault(item => item.FromDate == startDateOfWeek.AddDays(i));
+                if (existPlanningItem != null)
                 {
-                    WeekPlanningList.Add(isContain);
+                    WeekPlanningList.Add(existPlanningItem);
                 }
                 else
                 {
