@@ -54,41 +54,34 @@ namespace ESAnywhere.ViewModels
 
         public async Task<Boolean> ApproveSubmit(DateTime date, string resourceID, Boolean isResubmit, string userComments)
         {
-            Boolean final = await WeeksDataRetrieve.ApproverSubmit(date, resourceID, isResubmit,userComments);           
-
-            return final;
+            return await WeeksDataRetrieve.ApproverSubmit(date, resourceID, isResubmit,userComments);           
         }
 
          public async Task<SubmitRecallStatus> TimesheetSatus(DateTime date, string resourceID)
         {
-            SubmitRecallStatus final = await WeeksDataRetrieve.GetTimeSheetStatus(date, resourceID);           
-            return final;
+            return await WeeksDataRetrieve.GetTimeSheetStatus(date, resourceID);           
         }
 
 
          public async Task<int> OnRecall(DateTime date, string resourceID)
         {
-            int final = await WeeksDataRetrieve.Recall(date,resourceID);          
-            return final;
+            return await WeeksDataRetrieve.Recall(date,resourceID);          
         }
 
           public async Task<ApprovalTaskList> GetTrail(DateTime date, string resourceID)
         {
-            ApprovalTaskList final = await WeeksDataRetrieve.ApproverTrail(date,resourceID);          
-            return final;
+            return await WeeksDataRetrieve.ApproverTrail(date,resourceID);          
         }
 
 		public async Task<bool> DeleteEntry(DateTime dt,string resourceID, int taskId)
 		{
-			bool final = await WeeksDataRetrieve.DeleteEntry (dt, resourceID, taskId);          
-			return final;
+			return await WeeksDataRetrieve.DeleteEntry (dt, resourceID, taskId);          
 		}
 
 
 		public async Task<bool> UpdateEntry(DateTime dt,string resourceID, int taskId,string comm, double hrs)
 		{
-			bool final = await WeeksDataRetrieve.UpdateEntry (dt, resourceID, taskId,comm,hrs);          
-			return final;
+			return await WeeksDataRetrieve.UpdateEntry (dt, resourceID, taskId,comm,hrs);          
 		}
 
 
@@ -157,17 +150,16 @@ namespace ESAnywhere.ViewModels
         /// </summary>
         public string Validation(string hrs)
         {
-            double hourval = 0;
+            double parsedHours = 0;
 
             // AllowDecimalPoint admits no sign, so a negative entry such as "-1" fails here and
             // gets the generic message; the later negative check is never reached by parsed text.
-            if (double.TryParse(hrs.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out hourval))
+            if (double.TryParse(hrs.Replace(",", "."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out parsedHours))
             {
                 int limit_hrs = 24;
-                double hourVal = 0;
                 // Parses a second time after swapping the comma, as above, and the app decimal
                 // separator.
-                hourVal =Double.Parse(hrs.Replace(",", ".").Replace(ESGlobalSettings.gStrDecimal_Seperator,"."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                double hourVal =Double.Parse(hrs.Replace(",", ".").Replace(ESGlobalSettings.gStrDecimal_Seperator,"."), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
 
                 if (hourVal > limit_hrs) { return "Please enter hours less than or equal to 24."; }
 
