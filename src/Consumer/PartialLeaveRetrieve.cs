@@ -169,7 +169,7 @@ namespace ESAnywhere.Consumer
                          // A non-2xx status throws at this point, and the catch below turns it
                          // into false.
                          response.EnsureSuccessStatusCode();
-                         string PartialLeaveResult = await response.Content.ReadAsStringAsync();
+                         await response.Content.ReadAsStringAsync();
                          return true;
                      }
                  }
@@ -181,7 +181,7 @@ namespace ESAnywhere.Consumer
                          httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                          var response = await httpClient.PostAsync(Constants.RestUrl + "PartialLeave.svc/InsertLeaveRequest", new StringContent(PartialLeaveInput, Encoding.UTF8, "application/json"));
                          response.EnsureSuccessStatusCode();
-                         string PartialLeaveResult = await response.Content.ReadAsStringAsync();
+                         await response.Content.ReadAsStringAsync();
                          return true;
                      }
                  }
