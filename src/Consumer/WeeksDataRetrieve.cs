@@ -151,7 +151,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetSubmit?intResourceID=" + resourceID + "&dtInputDate=" + date + "&intID=1&BtnText=" + submitUrl + "&UserComments=" + userComments+ "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						var submitRequest = (SubmitRecallMail)JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
+						var submitRequest = JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
 
 						if (submitRequest.MailSent == true && submitRequest.Submitted == true)
 						{
@@ -175,7 +175,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetSubmit?intResourceID=" + resourceID +  "&dtInputDate=" + date + "&intID=1&BtnText=" + submitUrl +"&UserComments=" + userComments+ "&CompID=" + App.Locator.Login.CurrentComapnyID );
 
-						var submitRequest = (SubmitRecallMail)JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
+						var submitRequest = JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
 
 						if (submitRequest.MailSent == true && submitRequest.Submitted == true)
 						{
@@ -215,7 +215,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetSubmit?intResourceID=" + resourceID + "&dtInputDate=" + date + "&intID=4&BtnText=Recall&UserComments=&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						var recalledRequest = (SubmitRecallMail)JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
+						var recalledRequest = JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
 
 						if (recalledRequest.Submitted == true && recalledRequest.Message.ToLower() == "recalled")
 						{
@@ -247,7 +247,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetSubmit?intResourceID=" + resourceID +  "&dtInputDate=" + date + "&intID=4&BtnText=Recall&UserComments=&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						var recalledRequest = (SubmitRecallMail)JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
+						var recalledRequest = JsonConvert.DeserializeObject<SubmitRecallMail>(response.Content.ReadAsStringAsync().Result);
 
 						if (recalledRequest.Submitted == true && recalledRequest.Message.ToLower() == "recalled")
 						{
@@ -296,7 +296,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("GetApprovalTrack?ResourceID=" + resourceID + "&InputDate=" + date + "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (ApprovalTaskList)JsonConvert.DeserializeObject<ApprovalTaskList>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<ApprovalTaskList>(response.Content.ReadAsStringAsync().Result);
 
 					}
 				}
@@ -312,7 +312,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("GetApprovalTrack?ResourceID=" + resourceID + "&InputDate=" + date + "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (ApprovalTaskList)JsonConvert.DeserializeObject<ApprovalTaskList>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<ApprovalTaskList>(response.Content.ReadAsStringAsync().Result);
 					}
 				}
 
@@ -345,7 +345,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetStatus?intResourceID=" + resourceID + "&dtInputDate=" + date+ "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (SubmitRecallStatus)JsonConvert.DeserializeObject<SubmitRecallStatus>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<SubmitRecallStatus>(response.Content.ReadAsStringAsync().Result);
 
 					}
 				}
@@ -362,7 +362,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("TimesheetStatus?intResourceID=" + resourceID + "&dtInputDate=" + date+ "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (SubmitRecallStatus)JsonConvert.DeserializeObject<SubmitRecallStatus>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<SubmitRecallStatus>(response.Content.ReadAsStringAsync().Result);
 					}
 				}
 
@@ -394,7 +394,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("GetTimeBreakUPDetails?ResourceID=" + resourceID + "&InputDate=" + date + "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (FinalResult)JsonConvert.DeserializeObject<FinalResult>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<FinalResult>(response.Content.ReadAsStringAsync().Result);
 
 					}
 				}
@@ -410,7 +410,7 @@ namespace ESAnywhere.Consumer
 
 						var response = await client.GetAsync("GetTimeBreakUPDetails?ResourceID=" + resourceID + "&InputDate=" + date + "&CompID=" + App.Locator.Login.CurrentComapnyID);
 
-						return (FinalResult)JsonConvert.DeserializeObject<FinalResult>(response.Content.ReadAsStringAsync().Result);
+						return JsonConvert.DeserializeObject<FinalResult>(response.Content.ReadAsStringAsync().Result);
 					}
 				}
 
