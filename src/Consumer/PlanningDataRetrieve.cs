@@ -50,7 +50,7 @@ namespace ESAnywhere.Consumer
 
                 // Only this relative part decides the request. The query in theUrl is dropped when
                 // it is resolved against BaseAddress.
-                var theUrlC = "GetTaskLogInTimeDetails?ResourceID=" + resourceID +
+                var relativeUrl = "GetTaskLogInTimeDetails?ResourceID=" + resourceID +
                      "&InputDate=" + date +
                      "&TaskID=" + taskID +
                      "&CustID=" + CustID +
@@ -62,7 +62,7 @@ namespace ESAnywhere.Consumer
                     {
                         client.Timeout = TimeSpan.FromMilliseconds(200000);
                         client.BaseAddress = new Uri(theUrl);
-                        var response = await client.GetAsync(theUrlC);
+                        var response = await client.GetAsync(relativeUrl);
                         // An error status throws here and becomes null in the catch block.
                         response.EnsureSuccessStatusCode();
                         return JsonConvert.DeserializeObject<PlanningTask>(response.Content.ReadAsStringAsync().Result);
@@ -74,7 +74,7 @@ namespace ESAnywhere.Consumer
                     {
                         client.Timeout = TimeSpan.FromMilliseconds(200000);
                         client.BaseAddress = new Uri(theUrl);
-                        var response = await client.GetAsync(theUrlC);
+                        var response = await client.GetAsync(relativeUrl);
                         response.EnsureSuccessStatusCode();
                         return JsonConvert.DeserializeObject<PlanningTask>(response.Content.ReadAsStringAsync().Result);
                     }
@@ -151,7 +151,7 @@ namespace ESAnywhere.Consumer
                         var response = await httpClient.PostAsync(Constants.RestUrl + "LogInTIme.svc/GetJSonData", new StringContent(Input, Encoding.UTF8, "application/json"));
                         // Success means a 2xx status only. The body is read but not examined.
                         response.EnsureSuccessStatusCode();
-                        string Results = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                         return true;
                     }
                 }
@@ -163,7 +163,7 @@ namespace ESAnywhere.Consumer
                         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                         var response = await httpClient.PostAsync(Constants.RestUrl + "LogInTIme.svc/GetJSonData", new StringContent(Input, Encoding.UTF8, "application/json"));
                         response.EnsureSuccessStatusCode();
-                        string Results = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                         return true;
                     }
                 }
@@ -248,7 +248,7 @@ namespace ESAnywhere.Consumer
                         var response = await httpClient.PostAsync(Constants.RestUrl + "LogInTIme.svc/GetJSonData", new StringContent(Input, Encoding.UTF8, "application/json"));
                         // A non-2xx status throws here and becomes false in the catch block.
                         response.EnsureSuccessStatusCode();
-                        string Results = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                         return true;
                     }
                 }
@@ -260,7 +260,7 @@ namespace ESAnywhere.Consumer
                         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                         var response = await httpClient.PostAsync(Constants.RestUrl + "LogInTIme.svc/GetJSonData", new StringContent(Input, Encoding.UTF8, "application/json"));
                         response.EnsureSuccessStatusCode();
-                        string Results = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                         return true;
                     }
                 }
