@@ -19,8 +19,7 @@ namespace ESAnywhere.Consumer
 				password = WebUtility.UrlEncode(password);
 				username = WebUtility.UrlEncode(username);
 				string result=await Connect.GetData("http://leave-service.example:8087/LogInAuthenticate.svc/","GetAuthenticated",username,password,compId);
-				var Result=JsonConvert.DeserializeObject<Authentication>(result);
-				return Result;
+				return JsonConvert.DeserializeObject<Authentication>(result);
 			}
 			catch(Exception e)
 			{
@@ -87,8 +86,7 @@ namespace ESAnywhere.Consumer
 		{
 			try{
 				List<ESTimeEntryStatus> Status = new List<ESTimeEntryStatus>();
-				DateTime date = new DateTime();
-				date = DateTime.Today.AddDays (-30);
+				DateTime date = DateTime.Today.AddDays (-30);
 				for (int i=0;i<10; i++) {
 					Status.Add(new ESTimeEntryStatus{MappingDate = date.AddDays(i+1),MapValue=2     });
 				}
