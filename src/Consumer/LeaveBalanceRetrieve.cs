@@ -98,16 +98,15 @@ namespace ESAnywhere.Consumer
                 if (Device.OS == TargetPlatform.iOS)
                     details.Source = 2;
 
-                var Details= JsonConvert.SerializeObject(details);
+                var detailsJson= JsonConvert.SerializeObject(details);
                 if (Device.OS == TargetPlatform.iOS)
                 {
                     using (var client = new HttpClient (){ Timeout = TimeSpan.FromMilliseconds (200000)})
                     {
                         client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                        HttpResponseMessage response = await client.PostAsync ("http://leave-service.example:8087/LeaveApplication.svc/InsertLeaveRequest", new StringContent(Details, Encoding.UTF8, "application/json"));
+                        HttpResponseMessage response = await client.PostAsync ("http://leave-service.example:8087/LeaveApplication.svc/InsertLeaveRequest", new StringContent(detailsJson, Encoding.UTF8, "application/json"));
                         response.EnsureSuccessStatusCode ();
-                        var json = await response.Content.ReadAsStringAsync ();
-                        return json;
+                        return await response.Content.ReadAsStringAsync ();
                     }
                 }
                 else
@@ -115,10 +114,9 @@ namespace ESAnywhere.Consumer
                     using (var client = new HttpClient(new ModernHttpClient.NativeMessageHandler()) { Timeout = TimeSpan.FromMilliseconds(200000) })
                     {
                         client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                        HttpResponseMessage response = await client.PostAsync ("http://leave-service.example:8087/LeaveApplication.svc/InsertLeaveRequest", new StringContent(Details, Encoding.UTF8, "application/json"));
+                        HttpResponseMessage response = await client.PostAsync ("http://leave-service.example:8087/LeaveApplication.svc/InsertLeaveRequest", new StringContent(detailsJson, Encoding.UTF8, "application/json"));
                         response.EnsureSuccessStatusCode ();
-                        var json = await response.Content.ReadAsStringAsync ();
-                        return json;
+                        return await response.Content.ReadAsStringAsync ();
                     }
                 }
             }
