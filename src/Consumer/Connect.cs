@@ -20,8 +20,7 @@ namespace ESAnywhere.Consumer
 					{
 						client.BaseAddress=new Uri(URI + methodname + "?username=" + username+ "&password="+ password+ "&CompID="+ CompID);
 						HttpResponseMessage response = await client.GetAsync(methodname + "?username=" + username+ "&password="+ password+ "&CompID="+ CompID);
-						string json = response.Content.ReadAsStringAsync ().Result;
-						return json;
+						return response.Content.ReadAsStringAsync ().Result;
 					}
 				}
 				else
@@ -31,8 +30,7 @@ namespace ESAnywhere.Consumer
 						client.BaseAddress=new Uri(URI + methodname + "?username=" + username+ "&password="+ password+ "&CompID="+ CompID);
 								
 						HttpResponseMessage response = await client.GetAsync(methodname + "?username=" + username+ "&password="+ password+ "&CompID="+ CompID);
-						string json = response.Content.ReadAsStringAsync ().Result;
-						return json;
+						return response.Content.ReadAsStringAsync ().Result;
 					}
 				}
 			}
