@@ -30,11 +30,8 @@ namespace ESAnywhere.Models
         {
             // The freeze list is fetched for the month of ESGlobalSettings.SelectedDate, so that
             // date must be set before calling.
-            int Month = 0;
-            int Year = 0;
-
-            Year = ESGlobalSettings.SelectedDate.Year;
-            Month = ESGlobalSettings.SelectedDate.Month;
+            int Year = ESGlobalSettings.SelectedDate.Year;
+            int Month = ESGlobalSettings.SelectedDate.Month;
 
             List<CustomerItem> all = new List<CustomerItem>();
             var CustomerObjects = await App.Locator.CustomerModel.GetCustomerFinalList(resourceID);
@@ -47,7 +44,7 @@ namespace ESAnywhere.Models
             // entries.
             for (int i = 0; i < CustomerObjects.Count; i++)
             {
-                var c = new CustomerItem();
+                CustomerItem c;
                 // Only the exact text "Yes" marks a customer as frozen; any other value shows the
                 // normal disabled button.
                 if (CustomerFreezeObjects[i].CustomerFreezed.ToString() == "Yes")
