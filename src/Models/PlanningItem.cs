@@ -20,8 +20,8 @@ namespace ESAnywhere.Models
                 _fromDate = value;
                 // For example, a FromDate on the 9th of a month that falls on a Tuesday gives
                 // PlanningDay 9 and PlanningDayOfWeek Tuesday.
-                _planningDay = Convert.ToDateTime(value).Day;
-                _planningDayOfWeek = Convert.ToDateTime(value).DayOfWeek;
+                _planningDay = value.Day;
+                _planningDayOfWeek = value.DayOfWeek;
             }
         }
 
