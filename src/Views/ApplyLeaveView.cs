@@ -829,7 +829,7 @@ namespace ESAnywhere.Views
 
             };
             #endregion
-            home.Clicked += toolbarLeaveRefreshClicked;
+            home.Clicked += toolbarDashboardClicked;
         }
 
         /// <summary>
@@ -867,7 +867,7 @@ namespace ESAnywhere.Views
         /// The dashboard toolbar button. It needs a connection and a reachable server, the same as
         /// the APPLY step, before it swaps this page for the dashboard.
         /// </summary>
-        async void toolbarLeaveRefreshClicked(System.Object sender, System.EventArgs e)
+        async void toolbarDashboardClicked(System.Object sender, System.EventArgs e)
         {
             // Only the first tap acts. The flag is set back only when the swap fails, so otherwise
             // this button works once per page instance.

@@ -235,7 +235,7 @@ namespace ESAnywhere.Views
                 password.Text = retrive[1];
                 App.Locator.Login.CurrentComapnyID = Convert.ToInt16(retrive[3]);
                 ESGlobalSettings.Password = retrive[1];
-                emp(userName.Text, password.Text, App.Locator.Login.CurrentComapnyID);
+                LoginWithRememberedDetails(userName.Text, password.Text, App.Locator.Login.CurrentComapnyID);
             }
             else if (retrive[2] == "false" || retrive[2] == null)
             {
@@ -398,7 +398,7 @@ namespace ESAnywhere.Views
             }
         }
 
-        public async void emp(string username, string password,int compID)
+        public async void LoginWithRememberedDetails(string username, string password,int compID)
         {
             var loadingService = DependencyService.Get<ILoadingService>();
             loadingService.Show("Loading");
